@@ -1,0 +1,118 @@
+using Newtonsoft.Json;
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+using DorriRo.DeviceInfo;
+using DorriRo.Database.Data;
+using DorriRo.FileIO;
+using DorriRo.KitOperator;
+
+namespace DorriRo.BehaviorStatistics
+{
+    public partial class BehaviorUpload
+    {
+        DatabaseOperate databaseOp;
+        IFileGZipCompress gzipComporess;
+        IFileIO fileIO;
+
+
+        //上传
+        //读取文件所有信息
+        public async void UploadJson()
+        {
+            //获取文件全路径
+            string fileFullPath = await GetBehaviorJsonFilePath();
+            await PostJsonData(fileFullPath);
+        }
+
+        /// <summary>
+        /// Returns without writing when the raw book info does not split into exactly five
+        /// ';'-separated parts. The file has already been created before that check, so it can be
+        /// left empty.
+        /// </summary>
+        public void WriteAndUploadJson(BookViewerData data)
+        {
+            //获取json文件绝对路径
+            var jsonPath = fileIO.GetJsonFileFullPath();
+            //创建文件
+            fileIO.CreateJsonFileIfNotExist(jsonPath);
+
+            //header and record model
+            BehaviorHeader header = new BehaviorHeader();
+            BehaviorRecord record = new BehaviorRecord();
+
+            string raw = LicenseInfo.GetBookRawInfo();
+            string[] info = raw.Split(';');
+            if (info.Length != 5)
+            {
+                return;
+            }
+
+            //write them to json file.
+            fileIO.WriteStringToFile(RecordAndHeaderRaw2File(header, record).ToString(), jsonPath);
+            // Size is given in megabytes, so nothing is posted until the file exceeds 20 MB.
+            PostJsonOverSize(jsonPath, 20.0);
+        }
+
+
+
+        /// <summary>
+        /// This is async void, so callers cannot await it and exceptions are not returned to them.
+        /// </summary>
+        public async void PostJsonOverSize(string jsonPath, double size)
+        {
+            double fileSize = fileIO.GetFileSize(jsonPath);
+            //转化为M
+            fileSize = fileSize / 1024 / 1024;
+            // 如果大于指定大小，则压缩并发送。
+            if (fileSize > size)
+            {
+                // The archive is named after the current book's file name plus ".gz.part", so each
+                // book reuses a single archive path.
+                string zipFilePath = Path.Combine(fileIO.CreateDirectoryIfNotExists("BehaviorStatistics"), Path.GetFileName(PlatformOperation.bookFullPath) + ".gz.part");
+                string path = await gzipComporess.GzipFile(jsonPath, zipFilePath);
+                await PostJsonData(path);
+            }
+
+        }
+
+        /// <summary>
+        /// The file is read as a string and sent as application/json. Always returns true.
+        /// </summary>
+        public async Task<bool> PostJsonData(string jsonContent)
+        {
+            // Create HttpClient
+            HttpClient client = new HttpClient();
+            // Add head INFO
+            OTokenInfo.AddHeaderInfo(client);
+
+            // Json Request.
+            var requestUri = URIConfig.PostJsonUriSchema;
+
+            // Get Content
+            var content = new StringContent(fileIO.ReadStringFromFile(jsonContent), Encoding.UTF8, "application/json");
+
+            var response = await client.PostAsync(requestUri, content);
+            // get back response.
+            var responseToken = response.Content.ReadAsStringAsync();
+
+            // Polls every 2 seconds until the body read has finished, and only then reads Result.
+            while (true)
+            {
+                await Task.Delay(2000);
+                if (responseToken.IsCompleted)
+                {
+                    break;
+                }
+            }
+
+            string token = responseToken.Result;
+            System.Diagnostics.Debug.WriteLine(token);
+            return true;
+        }
+
+
+    }
+}

@@ -1,0 +1,14 @@
+using System.IO;
+using System.Runtime.CompilerServices;
+
+namespace DorriRo.FileIO
+{
+    /// <summary>
+    /// The whole compressed result is returned in memory, so it must fit there.
+    /// </summary>
+    public interface IFileGZipCompress
+    {
+        [MethodImpl (MethodImplOptions.NoInlining)]
+        MemoryStream GZipCompress (string fileName);
+    }
+}
