@@ -4,6 +4,9 @@ using DorriRo.FileIO;
 using WifiTransfer.iOS;
 using DorriRo.iOS.Constants;
 using DorriRo.Database.Models;
+using Xamarin.Forms;
+
+[assembly: Dependency(typeof(DorriRo.iOS.FileIO.FileWifiTransmitter))]
 
 namespace DorriRo.iOS.FileIO
 {

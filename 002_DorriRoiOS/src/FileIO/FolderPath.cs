@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using DorriRo.FileIO;
 using UIKit;
+using Xamarin.Forms;
 using DorriRo.iOS.Constants;
-using BookShelf;
+
+[assembly: Dependency(typeof(DorriRo.iOS.FileIO.FolderPath))]
 
 namespace DorriRo.iOS.FileIO
 {
@@ -20,6 +22,7 @@ namespace DorriRo.iOS.FileIO
         {
             string documentFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             documentFolder = Path.Combine(documentFolder, "Database");
+            Directory.CreateDirectory(documentFolder);
             string BookshelfDownloadDBPath = Path.Combine(documentFolder, PrivoVanConstants.BookCategoryFileName);
             // Only copies when the target is absent, so an existing database keeps its records.
             if (!File.Exists(BookshelfDownloadDBPath)) {
@@ -27,10 +30,36 @@ namespace DorriRo.iOS.FileIO
                 string BundlePath = app.Delegate.GetType().Assembly.Location;
                 string AppPath = Path.GetDirectoryName(BundlePath);
                 string appDownloadBookshelfDB = Path.Combine(AppPath, "DownloadBS.db");
-                // Throws if the Database folder does not exist yet, since File.Copy does not
-                // create directories.
+                // File.Copy does not create directories, so the Database folder is made first.
                 File.Copy (appDownloadBookshelfDB, BookshelfDownloadDBPath);
             }
+        }
+
+        static string Folder(params string[] names)
+        {
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), Path.Combine(names));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        public string GetCacheFolderFullPath()
+        {
+            return Folder("Library", "Caches");
+        }
+
+        public string GetDatabaseFolderFullPath()
+        {
+            return Folder("Database");
+        }
+
+        public string GetDownloadFolderFullPath()
+        {
+            return Folder(DownloadFolderName);
+        }
+
+        public string LocalApplicationFolder
+        {
+            get { return Folder("Library", DatabaseFolderName); }
         }
     }
 }

@@ -8,9 +8,9 @@ namespace DorriRo.BehaviorStatistics
 {
     public partial class BehaviorGeneration
     {
-        IDeviceInfo deviceInfo;
-        IGetLicenseInfo licenseInfo;
-        IFileIO fileIO;
+        IDeviceInfo deviceInfo = Xamarin.Forms.DependencyService.Get<IDeviceInfo>();
+        IGetLicenseInfo licenseInfo = new LicenseInfo();
+        IFileIO fileIO = Xamarin.Forms.DependencyService.Get<IFileIO>();
 
         /// <summary>
         /// The header and record are filled from data before being written, and the file's previous
@@ -32,7 +32,7 @@ namespace DorriRo.BehaviorStatistics
         /// </summary>
         public void CreateJsonFileIfNotExist( string jsonPath)
         {
-            if (!fileIO.IsValueFileExists(jsonPath))
+            if (!fileIO.IsFileExisted(jsonPath))
             {
                 fileIO.CreateFileIfNotExists(Path.GetDirectoryName(jsonPath), Path.GetFileName(jsonPath));
 

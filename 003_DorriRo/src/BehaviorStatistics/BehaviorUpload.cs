@@ -13,9 +13,9 @@ namespace DorriRo.BehaviorStatistics
 {
     public partial class BehaviorUpload
     {
-        DatabaseOperate databaseOp;
-        IFileGZipCompress gzipComporess;
-        IFileIO fileIO;
+        DatabaseOperate databaseOp = DatabaseOperate.GetInstance;
+        IFileGZipCompress gzipComporess = Xamarin.Forms.DependencyService.Get<IFileGZipCompress>();
+        IFileIO fileIO = Xamarin.Forms.DependencyService.Get<IFileIO>();
 
 
         //上传
@@ -23,7 +23,7 @@ namespace DorriRo.BehaviorStatistics
         public async void UploadJson()
         {
             //获取文件全路径
-            string fileFullPath = await GetBehaviorJsonFilePath();
+            string fileFullPath = FilePath.BehaviorJsonName;
             await PostJsonData(fileFullPath);
         }
 
@@ -35,9 +35,9 @@ namespace DorriRo.BehaviorStatistics
         public void WriteAndUploadJson(BookViewerData data)
         {
             //获取json文件绝对路径
-            var jsonPath = fileIO.GetJsonFileFullPath();
+            var jsonPath = FilePath.BehaviorJsonName;
             //创建文件
-            fileIO.CreateJsonFileIfNotExist(jsonPath);
+            new BehaviorGeneration().CreateJsonFileIfNotExist(jsonPath);
 
             //header and record model
             BehaviorHeader header = new BehaviorHeader();
@@ -51,7 +51,7 @@ namespace DorriRo.BehaviorStatistics
             }
 
             //write them to json file.
-            fileIO.WriteStringToFile(RecordAndHeaderRaw2File(header, record).ToString(), jsonPath);
+            fileIO.WriteStringToFile(new BehaviorGeneration().Write2File(header, record).ToString(), jsonPath);
             // Size is given in megabytes, so nothing is posted until the file exceeds 20 MB.
             PostJsonOverSize(jsonPath, 20.0);
         }
@@ -92,7 +92,7 @@ namespace DorriRo.BehaviorStatistics
             var requestUri = URIConfig.PostJsonUriSchema;
 
             // Get Content
-            var content = new StringContent(fileIO.ReadStringFromFile(jsonContent), Encoding.UTF8, "application/json");
+            var content = new StringContent(fileIO.GetFileString(jsonContent), Encoding.UTF8, "application/json");
 
             var response = await client.PostAsync(requestUri, content);
             // get back response.

@@ -1,4 +1,12 @@
+using System;
+using System.IO;
+using System.Net.Http;
 using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Xamarin.Forms;
+using DorriRo.FileIO;
 
 namespace DorriRo.Download
 {
@@ -24,6 +32,73 @@ namespace DorriRo.Download
         [MethodImpl (MethodImplOptions.NoInlining)]
         public DownloadHelper ()
         {
+        }
+
+        /// <summary>
+        /// Reads the page's download request; a missing field is left empty, malformed JSON throws.
+        /// </summary>
+        public static void ParserDownloadingCallbackParams(string json, out short sourceType, out short compressedViewSupport,
+            out string identifier, out string fileType, out string description, out string fullPath, out string purchaseUrl,
+            out string borrowUrl, out string downloadURL, out string imageURL, out string metaId)
+        {
+            JObject request = JObject.Parse(json);
+            Func<string, string> value = name => (string)request.GetValue(name, StringComparison.OrdinalIgnoreCase) ?? "";
+            short number;
+            sourceType = short.TryParse(value("sourceType"), out number) ? number : (short)0;
+            compressedViewSupport = short.TryParse(value("compressedViewSupport"), out number) ? number : (short)0;
+            identifier = value("identifier");
+            fileType = value("fileType");
+            description = value("description");
+            fullPath = value("fullPath");
+            purchaseUrl = value("purchaseUrl");
+            borrowUrl = value("borrowUrl");
+            downloadURL = value("downloadURL");
+            imageURL = value("imageURL");
+            metaId = value("metaId");
+        }
+
+        /// <summary>
+        /// Downloads go to the download folder under the URL's file name.
+        /// </summary>
+        public static string GetDownloadFileFullPath(string url)
+        {
+            return Path.Combine(DependencyService.Get<IFolderPath>().GetDownloadFolderFullPath(), Path.GetFileName(new Uri(url).LocalPath));
+        }
+
+        /// <summary>
+        /// Saves the resource to its download path, reporting each buffer read and then the saved file.
+        /// </summary>
+        public static async Task DownloadHttpResource(string url, CancellationToken token, string metaID, IProgress<DownloadBytesProgress> progress)
+        {
+            string fileFullPath = GetDownloadFileFullPath(url);
+            using (HttpClient client = new HttpClient())
+            using (HttpResponseMessage response = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, token))
+            {
+                response.EnsureSuccessStatusCode();
+                long totalBytes = response.Content.Headers.ContentLength ?? -1;
+                long received = 0;
+                byte[] buffer = new byte[BufferSize];
+                using (Stream input = await response.Content.ReadAsStreamAsync())
+                using (FileStream output = File.Create(fileFullPath))
+                {
+                    int read;
+                    while ((read = await input.ReadAsync(buffer, 0, buffer.Length, token)) > 0)
+                    {
+                        await output.WriteAsync(buffer, 0, read, token);
+                        received += read;
+                        progress.Report(new DownloadBytesProgress(metaID, received, totalBytes < 0 ? received : totalBytes, fileFullPath, false));
+                    }
+                }
+                progress.Report(new DownloadBytesProgress(metaID, received, received, fileFullPath, true));
+            }
+        }
+
+        /// <summary>
+        /// Sends the CVX (licence) request to the licence server; true when it answers "OK".
+        /// </summary>
+        public static Task<bool> GetCvxRequest(string cvxUrl, string cvxRequest)
+        {
+            return Http.HttpHelper.PostResultJsonAsync(string.IsNullOrEmpty(cvxUrl) ? URIConfig.LicenseCvxUri : cvxUrl, cvxRequest);
         }
     }
 }

@@ -20,8 +20,8 @@ namespace DorriRo.Download
         /// even on concurrent first access.
         /// </summary>
         private static readonly Lazy<DownloadMgr> lazy = new Lazy<DownloadMgr>(()=>new DownloadMgr());
-        LocalBookMgr localBookManager;
-        IDrmOperator iDrmOp;
+        LocalBookMgr localBookManager = LocalBookMgr.GetInstance;
+        IDrmOperator iDrmOp = new DrmOperator();
 
         [MethodImpl (MethodImplOptions.NoInlining)]
         private DownloadMgr ()
@@ -63,6 +63,23 @@ namespace DorriRo.Download
         async void ProgressChanged(object sender, DownloadBytesProgress e)
         {
             Debug.WriteLine ("**ProgressChanged");
+            JSInvoke.JSHelper.ObjectToJSCallbackWithDefaultParameters(JSInvoke.JSDefines.strJSCallbackDownloadingProgressFuncName, currentIdentifier,
+                currentSourceType, currentFileType, currentFullPath, (int)(e.IsFinished ? StatusType.Downloaded : StatusType.Downloading),
+                (int)(e.PercentComplete * 100), 0, 0, 0);
+            if (!e.IsFinished)
+            {
+                return;
+            }
+            // The finished file becomes a book: a CFX through its ticket, any other file as it is.
+            if (e.IsCfx)
+            {
+                DownloadCebxBook(currentFullPath);
+            }
+            else
+            {
+                await localBookManager.AddDownloadedBookInfo(new FileInfo { Identifier = currentIdentifier, FileType = currentFileType,
+                    FileSourceID = currentSourceType, FileFullPath = currentFullPath, CreateUtcDateTime = DateTime.Now.ToUniversalTime() });
+            }
         }
 
         [MethodImpl (MethodImplOptions.NoInlining)]
@@ -132,15 +149,15 @@ namespace DorriRo.Download
         public async void RenewBook(string iDentifier)
         {
             // An unknown identifier returns quietly with no callback to the page.
-            FileInfo fileInfo = await localBookManager.QueryBookInfo(iDentifier);
+            FileInfo fileInfo = await Database.Data.DatabaseOperate.GetInstance.SelectFileByIDentifier(iDentifier);
             if (fileInfo == null)
             {
                 return ;
             }
-            string cebxFullPath = "", cvxFullPath = "";
+            string cebxFullPath = "", cvxFullPath = "", request, url;
             await iDrmOp.ParseCFX(fileInfo.FileFullPath, out iDentifier, out cvxFullPath, out cebxFullPath, out cvxFullPath);
-            HttpHelper httpHelper = new DorriRo.Download.HttpHelper(cebxFullPath, "text/html message/*", null);
-            string response = await httpHelper.GetOrPostRequestAsync("GET", null, null);
+            bool renewed = iDrmOp.RenewBook(cvxFullPath, out request, out url) && await Http.HttpHelper.PostResultJsonAsync(url, request);
+            JSInvoke.JSHelper.ObjectToJSCallback(JSInvoke.JSDefines.strJSCallbackRenewBookFuncName, new { _bool = renewed });
         }
 
         /// <summary>
@@ -150,15 +167,15 @@ namespace DorriRo.Download
         [MethodImpl (MethodImplOptions.NoInlining)]
         public async void ReturnBook(string iDentifier)
         {
-            FileInfo fileInfo = await localBookManager.QueryBookInfo(iDentifier);
+            FileInfo fileInfo = await Database.Data.DatabaseOperate.GetInstance.SelectFileByIDentifier(iDentifier);
             if (fileInfo == null)
             {
                 return;
             }
-            string cebxFullPath = "", cvxFullPath = "";
+            string cebxFullPath = "", cvxFullPath = "", request, url;
             await iDrmOp.ParseCFX(fileInfo.FileFullPath, out iDentifier, out cvxFullPath, out cebxFullPath, out cvxFullPath);
-            HttpHelper httpHelper = new DorriRo.Download.HttpHelper(cebxFullPath, "text/html message/*", null);
-            string response = await httpHelper.GetOrPostRequestAsync("GET", null, null);
+            bool returned = iDrmOp.ReturnBook(cvxFullPath, out request, out url) && await Http.HttpHelper.PostResultJsonAsync(url, request);
+            JSInvoke.JSHelper.ObjectToJSCallbackWithDefaultParameters(JSInvoke.JSDefines.strJSCallbackReturnBookFuncName, fileInfo.IDentifier, 0, returned);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System.IO;
 
-using DorriRo.Base.Models;
 
 namespace DorriRo.FileIO
 {
@@ -13,7 +12,7 @@ namespace DorriRo.FileIO
         /// <summary>
         /// Supplies the app's local folder that every derived path starts from.
         /// </summary>
-        static readonly IFolderPath FolderPath = new FolderPath();
+        static readonly IFolderPath FolderPath = Xamarin.Forms.DependencyService.Get<IFolderPath>();
 
         static readonly string CebxFolderName = "Cebx";
         static readonly string CvxFolderName = "Cvx";

@@ -10,5 +10,11 @@ namespace DorriRo.FileIO
     {
         [MethodImpl (MethodImplOptions.NoInlining)]
         MemoryStream GZipCompress (string fileName);
+
+        /// <summary>
+        /// Writes the gzip of sourceFullPath to aimFullPath and returns aimFullPath.
+        /// </summary>
+        [MethodImpl (MethodImplOptions.NoInlining)]
+        System.Threading.Tasks.Task<string> GzipFile (string sourceFullPath, string aimFullPath);
     }
 }

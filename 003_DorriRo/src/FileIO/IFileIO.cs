@@ -92,5 +92,31 @@ namespace DorriRo.FileIO
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         Task<double> GetCacheSize();
+
+        /// <summary>
+        /// Creates the named folder under the app's documents if missing and returns its full path.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        string CreateDirectoryIfNotExists(string folderName);
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        void CreateFileIfNotExists(string folderFullPath, string fileName);
+
+        /// <summary>
+        /// Replaces the file's content with the text.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        void WriteStringToFile(string content, string fileFullPath);
+
+        /// <summary>
+        /// Copies the file into AppPath, keeping its name; an existing copy is kept.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        Task CopyFileToAppPath(string fileFullPath);
+
+        /// <summary>
+        /// The folder books are copied into, ending with a separator.
+        /// </summary>
+        string AppPath { get; }
     }
 }

@@ -14,5 +14,10 @@ namespace DorriRo.FileIO
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         string GetDownloadFolderFullPath();
+
+        /// <summary>
+        /// The app's own folder, where the catalogue database lives.
+        /// </summary>
+        string LocalApplicationFolder { get; }
     }
 }

@@ -6,7 +6,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Xamarin.Forms;
-using DorriRo.Domain;
 using DorriRo.Properties;
 
 namespace DorriRo.Http

@@ -37,7 +37,7 @@ namespace DorriRo.JSInvoke
         /// This exact spelling is what the page defines. Rename it here and on the page together.
         /// </summary>
         public static readonly string strJSCallbackGetBookStatusFuncName = "DorriRo.Main.notifyBookStatue";
-        private static readonly string strJSCallbackImagePickerFuncName = "DorriRo.Main.notifyOpenImagePicker";
+        public static readonly string strJSCallbackImagePickerFuncName = "DorriRo.Main.notifyOpenImagePicker";
         public static readonly string strJSCallbackGetWifiStateFuncName = "DorriRo.Main.notifyWifiState";
         private static readonly string strJSCallbackLocalBookUpdatedFuncName = "DorriRo.Main.notifyLocalBookUpdate";
         public static readonly string strJSCallbackRenewBookFuncName = "DorriRo.Main.notifyRenewBook";
@@ -72,6 +72,17 @@ namespace DorriRo.JSInvoke
         public static readonly string strErrorMessageOpenBook = "open book error!";
         public static readonly string strErrorMessageDownloadBook = "download book error!";
         public static readonly string strErrorMessageReturnBook = "return book error!";
+        public static readonly string strErrorMessageGetBookInformation = "get book information error!";
+
+        public static readonly string strJSCallbackOpenFileFuncName = "DorriRo.Main.notifyOpenFile";
+
+        /// <summary>
+        /// The cache folder, where books are formatted for display.
+        /// </summary>
+        public static string FullPathCacheDirectory
+        {
+            get { return DependencyService.Get<IFolderPath>().GetCacheFolderFullPath(); }
+        }
 
 
 

@@ -13,7 +13,7 @@ namespace DorriRo.JSInvoke
 {
 	public class JSImplement
 	{
-	    LocalBookMgr localBookManager;
+	    LocalBookMgr localBookManager = LocalBookMgr.GetInstance;
 	    
 		[MethodImpl (MethodImplOptions.NoInlining)]
 		public void RegisterJSCallback (Action<string> callback)
@@ -92,8 +92,7 @@ namespace DorriRo.JSInvoke
             {
                 param = JsonHelper.ParseJson<JSRequestGetReadingProgressOrBookStatusParams>(dataValue);
 
-                JSHelper.ObjectToJSCallbackWithDefaultParameters(strCallBackfuncName, param.identifier,
-                    SourceType.Local, FileType.UnKnown, "", 0, 0, 0, 0, 0, "");
+                localBookManager.JSGetBookReadingProgress(param.identifier);
             }
             catch (Exception exception)
             {
@@ -128,8 +127,8 @@ namespace DorriRo.JSInvoke
                 }
                 if (bookInfo.SourceType == SourceType.Local)
                 {
-                    if (!DrmHelper.IsFileExisted(bookInfo.CebxFullPath) &&
-                        !DrmHelper.IsFileExisted(bookInfo.CvxFullPath))
+                    if (!DependencyService.Get<IFileIO>().IsFileExisted(bookInfo.CebxFullPath) &&
+                        !DependencyService.Get<IFileIO>().IsFileExisted(bookInfo.CvxFullPath))
                     {
                         JSHelper.ObjectToJSCallbackWithDefaultParameters(JSDefines.strJSCallbackCloseBookFuncName,
                             param.iDentifier, SourceType.Local, FileType.UnKnown, "", 0, 0, 0, 0, 0);
@@ -280,12 +279,23 @@ namespace DorriRo.JSInvoke
         public void OpenImagePicker(string dataValue)
         {
             Debug.WriteLine ("[JS]OpenImagePicker");
+            ImagePicker.GetInstance.PickImage();
         }
 
 		[MethodImpl (MethodImplOptions.NoInlining)]
 		public void SetUserId (string dataValue)
 		{
 		    Debug.WriteLine ("[JS]SetUserId");
+		    try
+		    {
+		        JSRequestSetUserIdParams param = JsonHelper.ParseJson<JSRequestSetUserIdParams>(dataValue);
+		        Login.InformationMgr.UserId = param.userId;
+		        Login.InformationMgr.Update();
+		    }
+		    catch (Exception exception)
+		    {
+		        Debug.WriteLine("set user id error!" + @":\r\n" + exception.StackTrace);
+		    }
 		}
 
 		[MethodImpl (MethodImplOptions.NoInlining)]

@@ -32,5 +32,11 @@ namespace DorriRo.KitOperator
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         bool ValidateReturnBook(string response, out string error);
+
+        /// <summary>
+        /// Reads a cfx ticket's identifier, cvx address and the book and licence file paths.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        System.Threading.Tasks.Task ParseCFX(string cfxFullPath, out string identifier, out string cvxUrl, out string cebxFullPath, out string cvxFullPath);
     }
 }

@@ -41,5 +41,22 @@ namespace DorriRo.KitOperator
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         bool GetExpiredDays(string cebxFullPath, string cvxFullPath, out Int32 days);
+
+        /// <summary>
+        /// Reads the book's info; it also becomes CurrentInfo, the book the kit has open.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        System.Threading.Tasks.Task<CebxBookInfo> GetBookInfo(string cebxFullPath);
+
+        CebxBookInfo CurrentInfo { get; set; }
+
+        /// <summary>
+        /// Unpacks the CurrentInfo book's package into its temp directory.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        void UnzipCebxPackage(int fileSize, string cebxFullPath);
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        System.Threading.Tasks.Task<ArchiveInfo> GetBookArchiveInfo(string cebxFullPath);
     }
 }

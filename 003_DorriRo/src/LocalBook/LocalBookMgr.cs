@@ -36,7 +36,7 @@ namespace DorriRo.LocalBook
         {
             databaseOp = Database.Data.DatabaseOperate.GetInstance;
             iGetBookInfo = CebxFile.CebxKitOperateor.GetInstance;
-            fileIO = FileIO.FileIOMgr.GetInstance;
+            fileIO = Xamarin.Forms.DependencyService.Get<IFileIO>();
             jsCallback = JSCallback.GetInstance;
         }
 
@@ -152,7 +152,7 @@ namespace DorriRo.LocalBook
         public async void JSGetBookInfo(string iDentifier)
         {
             int fileID = await databaseOp.SelectFileIdByIdentifier(iDentifier);
-            FileInfo fileInfo = await databaseOp.SelectFileInfoByFileId(fileID);
+            FileInfo fileInfo = await databaseOp.SelectFileByFileID(fileID);
 
             jsCallback.BookInfoLoaded(fileInfo);
         }
@@ -164,7 +164,7 @@ namespace DorriRo.LocalBook
         public async void JSGetBookStatus(string iDentifier)
         {
             int fileID = await databaseOp.SelectFileIdByIdentifier(iDentifier);
-            FileInfo fileInfo = await databaseOp.SelectFileInfoByFileId(fileID);
+            FileInfo fileInfo = await databaseOp.SelectFileByFileID(fileID);
 
             jsCallback.BookStatusLoaded(fileInfo.KeyValue);
         }
@@ -179,7 +179,7 @@ namespace DorriRo.LocalBook
             FileInfo fileInfo = await databaseOp.SelectFileInfoByKeyword(fileID, CommonConstant.CebxFullPathKey);
 
             // The newest history row gives the page and progress sent to the reading view.
-            FileHistoryInfoItem historyItem = await databaseOp.SelectLastestFileHistoryTimeById(fileInfo.FileId);
+            FileHistoryInfoItem historyItem = await databaseOp.SelectFileHistoryInfoItemByFileID(fileInfo.FileId);
 
             jsCallback.BookReadingSpeedLoaded(fileInfo.KeyValue, historyItem.PageNumber, historyItem.ReadingProgress);
         }

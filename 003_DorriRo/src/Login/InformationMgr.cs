@@ -9,7 +9,7 @@ namespace DorriRo.Login
 {
     public class InformationMgr
     {
-        static DatabaseOperate databaseOp = new DatabaseOperate();
+        static DatabaseOperate databaseOp = DatabaseOperate.GetInstance;
 
         /// <summary>
         /// Reset to 0 by Update once the table write completes.
@@ -48,8 +48,12 @@ namespace DorriRo.Login
         /// </summary>
         public async void Initialize()
         {
-            Information information = await databaseOp.GetInformation();
-            // Assumes GetInformation returns a record; a null result throws here.
+            Information information = await databaseOp.SelectInformation();
+            // Before the first SetUserId there is no record yet, and nothing to read.
+            if (information == null)
+            {
+                return;
+            }
             _userId = information.CurrentUserId;
             _baseUrl_ReadingProgress = information.BaseUrl_ReadingProgress;
             _baseUrl_BehaviorStatistics = information.BaseUrl_BehaviorStatistics;
@@ -60,7 +64,7 @@ namespace DorriRo.Login
         /// </summary>
         public async static void Update()
         {
-            await InformationMgr.databaseOp.Update(1);    //update the appinformation table
+            await InformationMgr.databaseOp.UpdateInformation(new Information { ID = 1, UserId = _userId, BaseUrl_ReadingProgress = _baseUrl_ReadingProgress, BaseUrl_BehaviorStatistics = _baseUrl_BehaviorStatistics });    //update the appinformation table
             time = 0;
         }
 

@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using DorriRo.Http;
 using DorriRo.Properties;
 using Newtonsoft.Json;
-using DorriRo.Domain;
 
 namespace DorriRo.NetworkState
 {

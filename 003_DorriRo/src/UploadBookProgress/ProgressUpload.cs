@@ -18,7 +18,7 @@ namespace DorriRo.UploadBookProgress
     /// </summary>
     public class ProgressUpload
     {
-        DatabaseOperate databaseOp;
+        DatabaseOperate databaseOp = DatabaseOperate.GetInstance;
 
         public async Task<bool> InitlizeProgressRecord(ProgressModel model)
         {
@@ -126,7 +126,7 @@ namespace DorriRo.UploadBookProgress
             var requestUri = URIConfig.PostJsonUriSchema; 
 
             // Get Content
-            var content = new StringContent(DependencyService.Get<IFileIO>().ReadStringFromFile(jsonContent), Encoding.UTF8, "application/json"); 
+            var content = new StringContent(DependencyService.Get<IFileIO>().GetFileString(jsonContent), Encoding.UTF8, "application/json"); 
 
             var response = await client.PostAsync(requestUri, content);
             // get back response.
@@ -168,7 +168,7 @@ namespace DorriRo.UploadBookProgress
             string filePath = Path.Combine(dirPath, fileName);
 
             //if file exist, do nothing
-            bool exist = fileIO.IsValueFileExists(Path.Combine(dirPath, fileName));
+            bool exist = fileIO.IsFileExisted(Path.Combine(dirPath, fileName));
             if (!exist)
             {
                 fileIO.CreateFileIfNotExists(dirPath, fileName);
@@ -194,7 +194,7 @@ namespace DorriRo.UploadBookProgress
             string filePath = Path.Combine(dirPath, fileName);
 
             //if file exist, do nothing
-            bool exist = fileIO.IsValueFileExists(filePath);
+            bool exist = fileIO.IsFileExisted(filePath);
             if (!exist)
             {
                 //if not ,create file
@@ -226,11 +226,11 @@ namespace DorriRo.UploadBookProgress
             string filePath = Path.Combine(dirPath, fileName);
 
             //if file exist, delete old one.
-            bool exist = fileIO.IsValueFileExists(Path.Combine(dirPath, fileName));
+            bool exist = fileIO.IsFileExisted(Path.Combine(dirPath, fileName));
             if (exist)
             {
                 //delete old one
-                fileIO.DeleteFile(dirPath, fileName);
+                fileIO.DeleteFile(Path.Combine(dirPath, fileName));
             }
             //create file.
             fileIO.CreateFileIfNotExists(dirPath, fileName);
@@ -239,6 +239,42 @@ namespace DorriRo.UploadBookProgress
             fileIO.WriteStringToFile(json, filePath);
             //return full path.
             return filePath;
+        }
+
+        /// <summary>
+        /// Called by the reader when it closes a book: keeps the book's page, percent and length in
+        /// the catalogue, then uploads the record once the reader yields the lock.
+        /// </summary>
+        public static async void SetInitProgress(string bookPath, string percent, string page, string length)
+        {
+            try
+            {
+                DatabaseOperate database = DatabaseOperate.GetInstance;
+                string path = await database.GetUnProtocalPath(bookPath);
+                Database.Models.FileInfo file = await database.SelectFileByFilePath(path);
+                if (file == null)
+                {
+                    return;
+                }
+                file.TotalPage = Convert.ToInt32(length);
+                await database.UpdateBook(file);
+                FileHistoryInfoItem history = await database.SelectFileHistoryInfoItemByFileID(file.FileID) ?? new FileHistoryInfoItem();
+                await database.InsertNewFileHistoryInfo(file.FileID, DateTime.Now.ToString(), history.LastParaIndex, history.LastElemIndex,
+                    Convert.ToInt32(page), history.LastReflowScale, history.LastFixedScale,
+                    Convert.ToSingle(percent, System.Globalization.CultureInfo.InvariantCulture), history.LastReadingMode);
+
+                await ReadingProgress.GetInstance().WaitForLock();
+                ProgressUpload upload = new ProgressUpload();
+                ProgressModel model = await upload.CreateRecordModel(path);
+                if (model != null)
+                {
+                    await upload.UploadRecordModel(model);
+                }
+            }
+            catch (Exception exception)
+            {
+                System.Diagnostics.Debug.WriteLine("SetInitProgress:" + exception);
+            }
         }
     }
 }

@@ -210,6 +210,116 @@ namespace DorriRo.Database.Data
             return await database.InsertOrReplaceAsync(information);
         }
 
+        ///****************************  LocalBook相关  *************************///
+        // 根据唯一标识查询文件；没有时返回FileId为-1的空记录
+        public async Task<FileInfo> SelectFileInfoByIdentifier(string IDentifier)
+        {
+            return await SelectFileByIDentifier(IDentifier) ?? new FileInfo { FileID = -1 };
+        }
+        public async Task<int> SelectFileIdByIdentifier(string IDentifier)
+        {
+            return (await SelectFileInfoByIdentifier(IDentifier)).FileID;
+        }
+        // 查询文件，并把名为key的属性值放入KeyValue
+        public async Task<FileInfo> SelectFileInfoByKeyword(int FileID, string key)
+        {
+            FileInfo info = await SelectFileByFileID(FileID);
+            if (info != null)
+            {
+                info.KeyValue = typeof(FileInfo).GetProperty(key)?.GetValue(info)?.ToString();
+            }
+            return info;
+        }
+        public async Task<List<FileInfo>> SelectAllFileInfo()
+        {
+            return await database.Table<FileInfo>().ToListAsync();
+        }
+        // key是FileInfo的列名，由调用方的常量给出；值作为参数传入
+        public async Task<FileInfo> SelectInformationByKeywordAndValue(string key, string value)
+        {
+            return (await database.QueryAsync<FileInfo>("SELECT * FROM FileInfo WHERE " + key + " = ?", value)).FirstOrDefault();
+        }
+        public async Task<int> InsertNewInformation(int InforID, InforType type, string isbn, string title, string authors,
+            string keyword, string detail, string language, string publisher, string metaID, DateTime publishDate)
+        {
+            return await database.InsertAsync(new BookInformation
+            {
+                Type = type, ISBN = isbn, Title = title, Authors = authors, Keyword = keyword, Detail = detail,
+                Language = language, Publisher = publisher, MetaID = metaID, PublishDate = publishDate
+            });
+        }
+        // 文件保存在应用目录下，以lastFileName命名
+        public async Task<int> InsertNewFileInfo(string cvxFullPath, FileType type, string IDentifier, string title, string time,
+            string lastFileName, long fileSize, string formatVersion, TimeFormat timeFormat)
+        {
+            return await InsertInformation(new FileInfo
+            {
+                FilePath = DependencyService.Get<IFileIO>().AppPath + lastFileName, CvxFilePath = cvxFullPath, FileType = type,
+                FileSourceID = SourceType.Local, StatusID = StatusType.Downloaded, IDentifier = IDentifier, Title = title,
+                DateAddes = DateTime.Now, FileSize = (int)fileSize
+            });
+        }
+        // 每个文件只有一条历史记录，所以插入即替换
+        public async Task<int> InsertNewFileHistoryInfo(int FileID, string time, int paraIndex, int elemIndex, int pageNumber,
+            float reflowScale, float fixedScale, float progress, ReadingMode mode)
+        {
+            DateTime readingTime;
+            return await database.InsertOrReplaceAsync(new FileHistoryInfoItem
+            {
+                FileID = FileID, LastReadingTime = DateTime.TryParse(time, out readingTime) ? readingTime : DateTime.Now,
+                LastParaIndex = paraIndex, LastElemIndex = elemIndex, LastPageNumber = pageNumber, LastReflowScale = reflowScale,
+                LastFixedScale = fixedScale, LastReadingProgress = progress, LastReadingMode = mode
+            });
+        }
+        public async Task<int> InsertNewOutline(int FileID, int parentIndex, string title, string position, int pageNum)
+        {
+            return await database.InsertAsync(new OutlineInfo { FileID = FileID, ParentIndex = parentIndex, Title = title, Position = position, PageNum = pageNum });
+        }
+        public async Task<int> InsertNewOutlineMaped(string title, int paraIndex, int elemIndex, int pageNum, string position)
+        {
+            return await database.InsertAsync(new OutlineMapedInfo { Title = title, ParaIndex = paraIndex, ElemIndex = elemIndex, PageNum = pageNum, Position = position });
+        }
+
+        ///****************************  进度上传相关  *************************///
+        // 最近一次UpdateTableInfoField读出的书籍信息
+        readonly Dictionary<string, string> tableInfo = new Dictionary<string, string>();
+        string infoTableTitle;
+
+        public async Task<string> GetUnProtocalPath(string path)
+        {
+            return path != null && path.StartsWith("file://") ? path.Substring("file://".Length) : path;
+        }
+        // keepCurrent为true且已读出该路径时不重新读取
+        public async Task UpdateTableInfoField(bool keepCurrent, string path)
+        {
+            if (keepCurrent && tableInfo.ContainsKey("Path") && tableInfo["Path"] == path)
+            {
+                return;
+            }
+            tableInfo.Clear();
+            infoTableTitle = null;
+            FileInfo file = await SelectFileByFilePath(path);
+            if (file == null)
+            {
+                return;
+            }
+            FileHistoryInfoItem history = await SelectFileHistoryInfoItemByFileID(file.FileID);
+            tableInfo["Path"] = path;
+            tableInfo["BookId"] = file.IDentifier;
+            tableInfo["TotalPageNum"] = file.TotalPage.ToString();
+            tableInfo["CurrentPageIndex"] = (history == null ? 0 : history.LastPageNumber).ToString();
+            infoTableTitle = file.Title;
+        }
+        public string GetTableInfoField(string name)
+        {
+            string value;
+            return tableInfo.TryGetValue(name, out value) ? value : null;
+        }
+        public string GetInfoTableTitle()
+        {
+            return infoTableTitle;
+        }
+
         ///****************************  D other相关  *************************///
         // 查询所有文件的历史数据
         public async Task<int> FlushAllFileHistoryInfoItemToDB(Action<List<FileHistoryInfoItem>> exeFun)
@@ -232,6 +342,9 @@ namespace DorriRo.Database.Data
             CreateTableAsyncIfNotExists<FileHistoryInfoItem>();
             CreateTableAsyncIfNotExists<FileAnnotationsInfo>();
             CreateTableAsyncIfNotExists<Information>();
+            CreateTableAsyncIfNotExists<BookInformation>();
+            CreateTableAsyncIfNotExists<OutlineInfo>();
+            CreateTableAsyncIfNotExists<OutlineMapedInfo>();
         }
         // 创建数据表
         private void CreateTableAsyncIfNotExists<T>() where T : new()
@@ -244,7 +357,7 @@ namespace DorriRo.Database.Data
                 // An empty column list means the table does not exist yet, so it is created.
                 if (tableInfo.Count == 0)
                 {
-                    database.CreateTableAsync<T>();
+                    database.CreateTableAsync<T>().Wait();
                     Debug.WriteLine(@"
 -------------------
         第一次启动-创建数据表：{0}

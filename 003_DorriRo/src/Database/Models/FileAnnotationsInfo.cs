@@ -1,6 +1,5 @@
 using System;
 
-using DorriRo.Base.Models;
 using DorriRo.Common;
 
 namespace DorriRo.Database.Models

@@ -1,7 +1,6 @@
 using System;
 
 using Newtonsoft.Json;
-using DorriRo.Base.Models;
 
 namespace DorriRo.Database.Models {
     /// <summary>
@@ -24,5 +23,10 @@ namespace DorriRo.Database.Models {
         public DateTime LastReadingTime { get; set; }       // 用于计算阅读时间
         /// 阅读进度
         public float LastReadingProgress { get; set; }
+
+        [SQLite.Ignore]
+        public int PageNumber { get { return LastPageNumber; } set { LastPageNumber = value; } }
+        [SQLite.Ignore]
+        public float ReadingProgress { get { return LastReadingProgress; } set { LastReadingProgress = value; } }
     }
 }

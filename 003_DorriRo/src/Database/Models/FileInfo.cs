@@ -1,6 +1,5 @@
 using System;
 using SQLite;
-using DorriRo.Base.Models;
 
 namespace DorriRo.Database.Models
 {
@@ -36,5 +35,21 @@ namespace DorriRo.Database.Models
         /// 文件的唯一标识
         /// </summary>
         public string IDentifier { get; set; }
+        public FileType FileType { get; set; }
+        public string CvxFilePath { get; set; }
+
+        [Ignore]
+        public int FileId { get { return FileID; } set { FileID = value; } }
+        [Ignore]
+        public string Identifier { get { return IDentifier; } set { IDentifier = value; } }
+        [Ignore]
+        public string FileFullPath { get { return FilePath; } set { FilePath = value; } }
+        [Ignore]
+        public DateTime CreateUtcDateTime { get { return DateAddes; } set { DateAddes = value; } }
+        /// <summary>
+        /// The value of the column that SelectFileInfoByKeyword was asked for.
+        /// </summary>
+        [Ignore]
+        public string KeyValue { get; set; }
     }
 }

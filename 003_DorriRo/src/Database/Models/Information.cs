@@ -16,5 +16,7 @@ namespace DorriRo.Database.Models
         public string UserId { set; get; }
         public string BaseUrl_ReadingProgress { set; get; }
         public string BaseUrl_BehaviorStatistics { set; get; }
+        [SQLite.Ignore]
+        public string CurrentUserId { get { return UserId; } set { UserId = value; } }
     }
 }

@@ -6,6 +6,8 @@ namespace DorriRo.Database.Models
 	public enum ReadingMode : int
 	{
 	    Fixed = 0,
-        Flow = 1
+        Flow = 1,
+        FixedLayout = Fixed,
+        ReflowMode = Flow
 	}
 }

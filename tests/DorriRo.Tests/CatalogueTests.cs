@@ -1,0 +1,42 @@
+using DorriRo.Database.Models;
+using FileInfo = DorriRo.Database.Models.FileInfo;
+
+namespace DorriRo.Tests
+{
+    public class CatalogueTests
+    {
+        [Fact]
+        public async Task AFileGetsOneHistoryRowAndADuplicateIdentifierIsRefused()
+        {
+            var db = AppHost.Database;
+            Assert.Equal(1, await db.InsertInformation(new FileInfo { IDentifier = "cat-1", Title = "Catalogue", FilePath = "/x/cat-1.cebx" }));
+            Assert.Equal(-11, await db.InsertInformation(new FileInfo { IDentifier = "cat-1", Title = "Again" }));
+
+            FileInfo file = await db.SelectFileByIDentifier("cat-1");
+            Assert.Equal("Catalogue", (await db.SelectFileByFilePath("/x/cat-1.cebx")).Title);
+            AppHost.Until(() => db.SelectFileHistoryInfoItemByFileID(file.FileID).Result != null);
+
+            // The history is one row per file: a new position replaces it.
+            await db.InsertNewFileHistoryInfo(file.FileID, DateTime.Now.ToLongTimeString(), 1, 2, 7, 1, 1, 0.5f, ReadingMode.ReflowMode);
+            FileHistoryInfoItem history = await db.SelectFileHistoryInfoItemByFileID(file.FileID);
+            Assert.Equal(7, history.PageNumber);
+            Assert.Single(await db.SelectAllFileInfo(), f => f.IDentifier == "cat-1");
+
+            file.Title = "Renamed";
+            await db.UpdateBook(file);
+            Assert.Equal("Renamed", (await db.SelectFileInfoByKeyword(file.FileID, "Title")).KeyValue);
+
+            await db.DeleteFileByID(file.FileID);
+            Assert.Equal(-1, await db.SelectFileIdByIdentifier("cat-1"));
+        }
+
+        [Fact]
+        public async Task TheUserRowIsInsertedOrReplaced()
+        {
+            var db = AppHost.Database;
+            await db.UpdateInformation(new Information { ID = 1, UserId = "first" });
+            await db.UpdateInformation(new Information { ID = 1, UserId = "second" });
+            Assert.Equal("second", (await db.SelectInformation()).UserId);
+        }
+    }
+}
