@@ -564,6 +564,8 @@ namespace UIKit
 		{
 			var type = TypeLookup.Find(delegateClassName, typeof(UIApplicationDelegate))
 				?? throw new InvalidOperationException("No UIApplicationDelegate class named " + delegateClassName);
+			// An app's sandbox always has its Documents folder (SpecialFolder.Personal); here it is made under $HOME.
+			Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create);
 			UIApplicationDelegate del = null;
 			MainThread.Invoke(() =>
 			{
