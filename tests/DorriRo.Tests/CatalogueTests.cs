@@ -22,6 +22,12 @@ namespace DorriRo.Tests
             Assert.Equal(7, history.PageNumber);
             Assert.Single(await db.SelectAllFileInfo(), f => f.IDentifier == "cat-1");
 
+            // Type 1 is a drawing; the others are notes and marks.
+            await db.InsertFileAnnotations(new FileAnnotationsInfo { AnnID = 9001, FileID = file.FileID, Type = 1, Points = "1,2" });
+            await db.InsertFileAnnotations(new FileAnnotationsInfo { AnnID = 9002, FileID = file.FileID, Type = 2, Content = "note" });
+            Assert.Equal("1,2", Assert.Single(await db.SelectAllFileToDraw(file.FileID)).Points);
+            Assert.Equal(2, (await db.SelectAllFileAnnotationsByFileID(file.FileID)).Count);
+
             file.Title = "Renamed";
             await db.UpdateBook(file);
             Assert.Equal("Renamed", (await db.SelectFileInfoByKeyword(file.FileID, "Title")).KeyValue);
