@@ -9,20 +9,23 @@ namespace DorriRo.iOS.BookViewer
 {	
 	public enum GenerateOutline
 	{
-		GenerateOutline_NotYet,
-		GenerateOutline_Processing,
-		GenerateOutline_Exist,
+		NONE,
+		PROCESSING,
+		COMPLETE,
 	}
 
 	public interface ICatalogDelegate
 	{
 		void Back();
-		NSMutableArray GetOutline();
+		NSMutableDictionary GetOutline(NSMutableArray outlines, GenerateOutline status, NSIndexPath indexPath);
 		String GetCurrentCatalogTitle();
 		PrivovanDocType GetDocType();
-		void GenerateOutline();
+		NSMutableArray GenerateOutline();
 		void DeleteOutline();
 		void DidSelectPage(NSMutableDictionary dic);
+		void SetCurrentProgress(NSMutableDictionary dic);
+		void DismissReadingContents();
+		void StopGeneratingOutline();
 	}
 
 	public interface IBookmarkDelegate
@@ -62,8 +65,8 @@ namespace DorriRo.iOS.BookViewer
 		public IReadingContentsDelegate contentDelegate;
 
 		public UITabBarController tabBarController;
-		public UINavigationController catalogViewController;
-		public UINavigationController bookmarkViewController;
+		public ReadingCatalogViewController catalogViewController;
+		public ReadingBookmarkViewController bookmarkViewController;
 		public UINavigationController annViewController;
 
 		[Outlet]
@@ -106,26 +109,26 @@ namespace DorriRo.iOS.BookViewer
 				AddChildViewController (tabBarController);
 			}
 			if (catalogViewController == null) {
-				catalogViewController = new UINavigationController();
+				catalogViewController = new ReadingCatalogViewController ();
 				catalogViewController.TabBarItem = new UITabBarItem(
 					"Localized_ReadingContent_Catalog_Title".ToString(),
 					DorriRo.UIHelper.ImageFactory.Instance.GetImage("content/outline"), 
 					CATALOG_TAG);
-				catalogViewController.NavigationBarHidden = true;
-				ContentCatalogueViewController contentCatalogueViewController = this.Storyboard.InstantiateViewController ("ContentCatalogueViewController") as ContentCatalogueViewController;
-				catalogViewController.ViewControllers = new UIViewController[]{ contentCatalogueViewController };
-				this.tabBarController.AddChildViewController (this.catalogViewController);
+				UINavigationController catalogNavigationController = new UINavigationController { NavigationBarHidden = true, TabBarItem = catalogViewController.TabBarItem };
+				catalogViewController.catalogDelegate = this;
+				catalogNavigationController.ViewControllers = new UIViewController[]{ catalogViewController };
+				this.tabBarController.AddChildViewController (catalogNavigationController);
 			}
 			if (bookmarkViewController == null) {
-				bookmarkViewController = new UINavigationController ();
+				bookmarkViewController = new ReadingBookmarkViewController ();
 				bookmarkViewController.TabBarItem = new UITabBarItem (
 					"Localized_ReadingContent_Bookmarks_Title".ToString (),
 					DorriRo.UIHelper.ImageFactory.Instance.GetImage ("content/bookmark"),
 					BOOKMARK_TAG);
-				bookmarkViewController.NavigationBarHidden = true;
-				ContentBookmarkViewController contentBookmarkViewController = this.Storyboard.InstantiateViewController ("ContentBookmarkViewController") as ContentBookmarkViewController;
-				bookmarkViewController.ViewControllers = new UIViewController[]{ contentBookmarkViewController };
-				this.tabBarController.AddChildViewController (bookmarkViewController);
+				UINavigationController bookmarkNavigationController = new UINavigationController { NavigationBarHidden = true, TabBarItem = bookmarkViewController.TabBarItem };
+				bookmarkViewController.bookmarkDelegate = this;
+				bookmarkNavigationController.ViewControllers = new UIViewController[]{ bookmarkViewController };
+				this.tabBarController.AddChildViewController (bookmarkNavigationController);
 			}
 			if (annViewController == null) {
 				annViewController = new UINavigationController ();
@@ -192,11 +195,12 @@ namespace DorriRo.iOS.BookViewer
 			contentDelegate.DeleteBookmark (nIndex);
 		}
 
-		public void GenerateOutline()
+		public NSMutableArray GenerateOutline()
 		{
 			if (contentDelegate != null) {
 				contentDelegate.GenerateOutline ();
 			}
+			return contentDelegate != null ? contentDelegate.GetOutline () : new NSMutableArray ();
 		}
 
 		public void DeleteOutline()

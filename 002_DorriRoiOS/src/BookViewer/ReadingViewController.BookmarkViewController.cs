@@ -5,12 +5,8 @@ using CoreGraphics;
 
 using DorriRo;
 using DorriRo.Database.Models;
-using DorriRo.Database.Queries;
-using DorriRo.Database.Services;
-using DorriRo.iOS.Controls;
 using DorriRo.Localization;
 using DorriRo.UploadBookProgress;
-using DorriRo.Constants;
 
 using PrivoVan.iOS;
 
@@ -31,7 +27,7 @@ namespace DorriRo.iOS.BookViewer
         public const string RefreshBookmark = "REFRESHBOOKMARK";
     }
 
-    public class ReadingBookmarkViewController : UIViewController
+    public partial class ReadingBookmarkViewController : UIViewController
     {
         public NSMutableArray bookmarksArray;
         public UITableView tableView;
@@ -72,7 +68,7 @@ namespace DorriRo.iOS.BookViewer
             }
         }
 
-        public class BookmarkTableviewDatasource : UITableViewDataSource
+        public partial class BookmarkTableviewDatasource : UITableViewDataSource
         {
             private ReadingBookmarkViewController bookmarkViewCon;
             public BookmarkTableviewDatasource(ReadingBookmarkViewController con)
@@ -104,7 +100,7 @@ namespace DorriRo.iOS.BookViewer
             {
                 // The row index picks an entry from bookmarksArray, so the table must show
                 // bookmarksArray in order.
-                bookmarkViewCon.bookmarkDelegate.DidSelectPage(bookmarkViewCon.bookmarksArray.GetItem<NSMutableDictionary>((nuint)indexPath.Row));
+                bookmarkViewCon.bookmarkDelegate.DidSelectBookmark(bookmarkViewCon.bookmarksArray.GetItem<NSMutableDictionary>((nuint)indexPath.Row));
             }
         }
 

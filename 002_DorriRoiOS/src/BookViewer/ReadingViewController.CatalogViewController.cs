@@ -4,8 +4,6 @@ using UIKit;
 using Foundation;
 using CoreGraphics;
 
-using DorriRo.Constants;
-using DorriRo.iOS.DorriRoWidgets;
 using DorriRo.Localization;
 using DorriRo;
 
@@ -71,7 +69,7 @@ namespace DorriRo.iOS.BookViewer
         {
             base.DidReceiveMemoryWarning();
         }
-        public class CatalogTableviewDatasource : UITableViewDataSource
+        public partial class CatalogTableviewDatasource : UITableViewDataSource
         {
             private ReadingCatalogViewController catalogViewCon;
             public CatalogTableviewDatasource(ReadingCatalogViewController con)

@@ -13,13 +13,10 @@ using Xamarin.Forms;
 
 using DorriRo.Localization;
 using DorriRo.iOS;
-using DorriRo.Database.Services;
 using DorriRo.Database.Models;
 using DorriRo.UploadBookProgress;
-using DorriRo.Constants;
 
 using PrivoVan.iOS;
-using WifiTransferKit.iOS;
 using PrivoVan.iOS.HandWrite;
 using Search.iOS;
 
@@ -73,6 +70,7 @@ namespace DorriRo.iOS.BookViewer
         public override void DidReceiveMemoryWarning()
         {
             base.DidReceiveMemoryWarning();
+            CFObserverManage.GetInstance().Notify("MEMORY");
         }
 
         /// <summary>
@@ -93,6 +91,7 @@ namespace DorriRo.iOS.BookViewer
                 int x = await Task.Run<int>(() => {
                     return Scene.BeforeOpenBook();
                 });
+                MessagingCenter.Send<string>(bookPath, BookOpenMessages.EndOpenFile);
                 if (x != 0)
                 {
                     // Either button of the prompt closes the book. The message falls back to a
@@ -607,7 +606,7 @@ namespace DorriRo.iOS.BookViewer
                 readingContentsViewController.NavType = NavTypeViewController.NavTypeCatalog;
             else
                 readingContentsViewController.NavType = NavTypeViewController.NavTypeBookmark;
-            readingContentsViewController.NavViewDelegate = this;
+            readingContentsViewController.contentDelegate = this;
             readingContentsViewController.Scene = this.Scene;
             readingContentsViewController.catalogViewController.ScrolltoCurrentIndexRow(row);
 
@@ -892,7 +891,7 @@ namespace DorriRo.iOS.BookViewer
             readingContentsViewController.creatLine();
         }
 
-        public class BookmarkModelCompare : IEqualityComparer<BookMarkModel>
+        public partial class BookmarkModelCompare : IEqualityComparer<BookMarkModel>
         {
         }
 
