@@ -311,6 +311,13 @@ namespace DorriRo.iOS.BookViewer
                 if (Scene.IsOpenDocFail == false)
                 {
                     int recommendRate = Scene.RecommendRate;
+                    PlatformOperation.bookFullPath = Scene.BookInfo.BookPath;
+                    new BehaviorStatistics.BehaviorUpload().WriteAndUploadJson(new BehaviorStatistics.BookViewerData
+                    {
+                        fileFullPath = Scene.BookInfo.BookPath,
+                        stratergy = Scene.FixedFlow ? "fixed" : "flow",
+                        closeTime = DateTime.Now.ToString("o")
+                    });
                 }
             }
         }
