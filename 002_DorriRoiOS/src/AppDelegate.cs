@@ -10,6 +10,7 @@ namespace DorriRo.iOS
         {
             global::Xamarin.Forms.Forms.Init();
             LoadApplication(new App());
+            global::Xamarin.Forms.MessagingCenter.Subscribe<string, string>(this, JSInvoke.JSCallback.BookOpenedMessage, BookViewer.ReadingViewController.BookOpened);
 
             return base.FinishedLaunching(app, options);
         }

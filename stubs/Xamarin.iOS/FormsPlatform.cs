@@ -41,6 +41,7 @@ namespace Xamarin.Forms.Platform.iOS
 	{
 		Application application;
 		bool started;
+		public UIWindow Window { get; set; }
 
 		/// <summary>Makes the app current and attaches the page host to its WebView.</summary>
 		protected void LoadApplication(Application application)
@@ -53,6 +54,9 @@ namespace Xamarin.Forms.Platform.iOS
 		public override bool FinishedLaunching(UIApplication uiApplication, NSDictionary launchOptions)
 		{
 			if (application == null) throw new InvalidOperationException("You MUST invoke LoadApplication () before calling base.FinishedLaunching ()!");
+			// The main page's controller (nothing rendered) is the window's root, as Forms sets it.
+			Window = new UIWindow(UIScreen.MainScreen.Bounds) { RootViewController = new UIViewController() };
+			Window.MakeKeyAndVisible();
 			EnsureStarted();
 			return true;
 		}

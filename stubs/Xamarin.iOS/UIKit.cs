@@ -502,6 +502,14 @@ namespace UIKit
 		public UITabBarController() { }
 	}
 
+	/// <summary>The app's window: the root controller, over which the app presents its screens.</summary>
+	public class UIWindow : UIView
+	{
+		public UIWindow(CGRect frame) : base(frame) { }
+		public UIViewController RootViewController { get; set; }
+		public void MakeKeyAndVisible() => UIApplication.SharedApplication.KeyWindow = this;
+	}
+
 	public class UIScreen : NSObject
 	{
 		public static UIScreen MainScreen { get; } = new UIScreen();
@@ -533,6 +541,7 @@ namespace UIKit
 		UIApplication() { }
 		public static UIApplication SharedApplication { get; } = new UIApplication();
 		public IUIApplicationDelegate Delegate { get; set; }
+		public UIWindow KeyWindow { get; internal set; }
 
 		/// <summary>
 		/// Starts the app as iOS does, then plays the web page: creates the delegate class named delegateClassName

@@ -43,6 +43,21 @@ namespace DorriRo.iOS.BookViewer
             this.OpenBookAfter();
         }
 
+        /// <summary>
+        /// The core's EventBookOpened: a reader still open lets its scene go (CloseReadingView), and a new one opens
+        /// the book over the app's root.
+        /// </summary>
+        public static void BookOpened(string bookFullPath, string identifier)
+        {
+            UIApplication.SharedApplication.InvokeOnMainThread(delegate
+            {
+                MessagingCenter.Send<string>(bookFullPath, BookOpenMessages.CloseReadingView);
+                var rvc = new ReadingViewController();
+                rvc.OpenBook(bookFullPath);
+                UIApplication.SharedApplication.KeyWindow.RootViewController.PresentViewController(rvc, true, null);
+            });
+        }
+
         public override void ViewWillAppear(bool animated)
         {
             base.ViewWillAppear(animated);

@@ -148,6 +148,7 @@ namespace DorriRo.JSInvoke
                     return;
                 }
                 localBookManager.UpdateBookOpenDate(param.iDentifier);
+                localBookManager.OpenBook(param.iDentifier);
             }
             catch (Exception exception)
             {
