@@ -139,6 +139,7 @@ namespace DorriRo.iOS.BookViewer
                 // bool.Parse throws on anything but "True"/"False" in any case, so senders must
                 // pass exactly those strings.
                 isNightMode = bool.Parse(e);
+                ChangeBackground();
             });
         }
 
@@ -705,7 +706,7 @@ namespace DorriRo.iOS.BookViewer
         [Export("copyTextMenuItem:")]
         public void CopyTextMenuItem(NSObject sender)
         {
-            string selectedText = UIPasteboard.General.String;
+            string selectedText = Scene.SelectedText;
             UIPasteboard.General.String = selectedText;
         }
 

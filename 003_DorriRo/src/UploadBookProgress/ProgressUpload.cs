@@ -247,6 +247,8 @@ namespace DorriRo.UploadBookProgress
         /// </summary>
         public static async void SetInitProgress(string bookPath, string percent, string page, string length)
         {
+            // Waits from the call on, so the reader's yield right after it is not missed.
+            Task yielded = ReadingProgress.GetInstance().WaitForLock();
             try
             {
                 DatabaseOperate database = DatabaseOperate.GetInstance;
@@ -263,7 +265,7 @@ namespace DorriRo.UploadBookProgress
                     Convert.ToInt32(page), history.LastReflowScale, history.LastFixedScale,
                     Convert.ToSingle(percent, System.Globalization.CultureInfo.InvariantCulture), history.LastReadingMode);
 
-                await ReadingProgress.GetInstance().WaitForLock();
+                await yielded;
                 ProgressUpload upload = new ProgressUpload();
                 ProgressModel model = await upload.CreateRecordModel(path);
                 if (model != null)
