@@ -1,12 +1,12 @@
 // Stand-in for the native CEBX/DRM kit that the core's CebxKitOperateor, DrmOperator, LicenseInfo and
-// XftTransfer call. A book file here is plain text, one page a line. Book metadata is computed from the
-// file, unpacking writes one file a page, a CFX ticket is read as "key=value" lines. Every licence
-// operation (getting, saving, renewing, returning a licence; expiry) refuses: this kit holds no key.
+// XftTransfer call. A book file here is plain text, one page a line, named after its identifier. Book
+// metadata is computed from the file, unpacking writes one file a page, a CFX ticket is read as
+// "key=value" lines. Every licence operation (getting, saving, renewing, returning a licence; expiry)
+// refuses: this kit holds no key.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
 
 namespace CebxKit
 {
@@ -29,18 +29,16 @@ namespace CebxKit
 
     public static class CebxDocument
     {
-        /// <summary>The identifier is the SHA-1 of the file's bytes, so the same book always gets the same one.</summary>
+        /// <summary>
+        /// A real CEBX carries its book's identifier; here the book file is named after it, so the
+        /// identifier and the title are the file name without its extension.
+        /// </summary>
         public static BookMetadata ReadMetadata(string path)
         {
             byte[] bytes = File.ReadAllBytes(path);
-            string hash;
-            using (var sha = SHA1.Create())
-            {
-                hash = BitConverter.ToString(sha.ComputeHash(bytes)).Replace("-", "").ToLowerInvariant();
-            }
             return new BookMetadata
             {
-                Identifier = hash,
+                Identifier = Path.GetFileNameWithoutExtension(path),
                 Title = Path.GetFileNameWithoutExtension(path),
                 FileSize = bytes.LongLength,
                 PageCount = File.ReadAllLines(path).Length,

@@ -66,11 +66,14 @@ namespace DorriRo.Tests
         public void DownloadBookReportsProgressAndRegistersTheFile()
         {
             File.WriteAllLines(Path.Combine(AppHost.ServerBooks, "served.cebx"), Enumerable.Range(0, 3000).Select(i => "page " + i));
-            string request = "{\"identifier\":\"dl-1\",\"fileType\":\"Cebx\",\"sourceType\":1,\"downloadURL\":\"" + AppHost.Server.BaseUrl + "/books/served.cebx\"}";
+            string request = "{\"identifier\":\"served\",\"fileType\":\"Cebx\",\"sourceType\":1,\"downloadURL\":\"" + AppHost.Server.BaseUrl + "/books/served.cebx\"}";
             AppHost.Call("DownloadBook", request, null);
             Assert.NotNull(PageHost.WaitForScript(s => s.Contains("notifyDownloadingProgress") && s.Contains("\"status\":2,\"percent\":100"), TimeSpan.FromSeconds(10)));
-            Assert.Contains(PageHost.Scripts, s => s.Contains("\"identifier\":\"dl-1\",\"sourceType\":1,\"fileType\":1"));
-            AppHost.Until(() => LocalBookMgr.GetInstance.BookStatue("dl-1") == StatusType.Downloaded);
+            Assert.Contains(PageHost.Scripts, s => s.Contains("\"identifier\":\"served\",\"sourceType\":1,\"fileType\":1"));
+            AppHost.Until(() => LocalBookMgr.GetInstance.BookStatue("served") == StatusType.Downloaded);
+            // Opening it finds the same book, not a new one.
+            AppHost.Call("OpenBook", "{\"iDentifier\":\"served\"}", "DorriRo.Main.notifyOpenFile");
+            Assert.Equal(1, LocalBookMgr.GetInstance.QueryBooks("served", out _));
 
             Assert.Contains("\"identifier\":\"\",\"sourceType\":0,\"fileType\":0,\"fullPath\":\"\",\"status\":0",
                 AppHost.Call("DownloadBook", "{not json", "DorriRo.Main.notifyDownloadingProgress"));

@@ -240,7 +240,9 @@ namespace DorriRo.Tests
             Assert.Contains(Skydrive2.SkydriveLog.Entries, e => e.BookPath == rvc.Scene.BookInfo.BookPath && e.Action == 1 && e.Extra == "");
             Assert.Equal(GenerateOutline.NONE, contents.catalogViewController.currentGenerateOutlineStatus);
 
-            Book("Documents/reader-report.cebx", 2);
+            // The report body's copy under Documents is the same book, kept as its own row.
+            string copy = Path.Combine(AppHost.Home, "Documents/reader-report.cebx");
+            await AppHost.Database.InsertInformation(new Database.Models.FileInfo { IDentifier = "reader-report-copy", FilePath = copy });
             rvc = Open(Book("downloads/reporttext/reader-report.cebx", 2));
             rvc.Scene.NextPage();
             Close(rvc);
