@@ -99,7 +99,12 @@ namespace DorriRo.iOS.BookViewer
             public override void RowSelected(UITableView tableView, NSIndexPath indexPath)
             {
                 // The row index picks an entry from bookmarksArray, so the table must show
-                // bookmarksArray in order.
+                // bookmarksArray in order. While the list is edited, the row's title is edited instead.
+                if (tableView.Editing)
+                {
+                    bookmarkViewCon.bookmarkDelegate.EditingBookmarkOldTitle(bookmarkViewCon.bookmarksArray.GetItem<NSMutableDictionary>((nuint)indexPath.Row).GetString("metaContent"), (int)indexPath.Row);
+                    return;
+                }
                 bookmarkViewCon.bookmarkDelegate.DidSelectBookmark(bookmarkViewCon.bookmarksArray.GetItem<NSMutableDictionary>((nuint)indexPath.Row));
             }
         }

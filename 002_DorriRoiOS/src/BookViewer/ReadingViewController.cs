@@ -946,6 +946,8 @@ namespace DorriRo.iOS.BookViewer
 
         public void DidSelectPage(NSMutableDictionary dic)
         {
+            // The reader moves to the selected bookmark or catalogue position.
+            if (dic != null) this.Scene.GotoPosition(dic);
             this.SetMenuProgressAndBookmark(dic);
         }
 
@@ -964,7 +966,7 @@ namespace DorriRo.iOS.BookViewer
         {
             UIAlertView alert = new UIAlertView(LocaleManager.Instance["Reading_BookMark"], LocaleManager.Instance["reading_bookmark_add_tip"], null, LocaleManager.Instance["Reading_OK"], LocaleManager.Instance["Reading_Cancel_Bookmark"]);
             alert.AlertViewStyle = UIAlertViewStyle.PlainTextInput;
-            ((UITextField)alert.GetTextField(0)).Text = Scene.IsBookMark;
+            ((UITextField)alert.GetTextField(0)).Text = oldTitle;
             ((UITextField)alert.GetTextField(0)).EditingDidBegin += new EventHandler(delegate
             {
                 ((UITextField)alert.GetTextField(0)).SelectAll(this);
@@ -982,11 +984,10 @@ namespace DorriRo.iOS.BookViewer
                 if (e.ButtonIndex == 0)
                 {
                     string title_BookMark = alert.GetTextField(0).Text;
-                    // A new bookmark is created from the entered title. oldTitle and nIndex are
-                    // not used here.
-                    NSMutableDictionary bookmarkInfo = Scene.BookMakeWithTitle(title_BookMark);
+                    // The prompt starts with oldTitle; the bookmark at nIndex takes the entered title.
+                    Scene.EditingBookMarkOldTitle(title_BookMark, nIndex);
                     /* 书签通知更新中心，适应多个View 需要更新数据的问题 */
-                    readingContentsViewController.bookmarkViewController.DidModifyBookmarks(bookmarkInfo);
+                    readingContentsViewController.bookmarkViewController.DidModifyBookmarks(null);
                 }
             });
             alert.Show();
