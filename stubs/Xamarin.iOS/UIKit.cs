@@ -500,6 +500,9 @@ namespace UIKit
 	public class UITabBarController : UIViewController
 	{
 		public UITabBarController() { }
+		/// <summary>The tab shown (its child controllers are the tabs); the user's tap on a tab sets it.</summary>
+		public nint SelectedIndex { get; set; }
+		public UIViewController SelectedViewController => SelectedIndex >= 0 && SelectedIndex < ChildViewControllers.Length ? ChildViewControllers[SelectedIndex] : null;
 	}
 
 	public class UIScreen : NSObject

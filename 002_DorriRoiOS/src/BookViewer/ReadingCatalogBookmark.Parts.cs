@@ -14,9 +14,12 @@ namespace DorriRo.iOS.BookViewer
     {
         private PrivoVanScene scene;
         private nint toolBarIndexRow = -1;
+        private const int GENERATE_BUTTON_TAG = 2221;
+        private const int CLEAR_BUTTON_TAG = 2222;
+        private const int BACK_BUTTON_TAG = 3131;
 
         /// <summary>
-        /// Setting the scene builds the table (rows are outlinesArray's "title"s) and the outline buttons.
+        /// Setting the scene builds the table (rows are outlinesArray's "title"s), the outline buttons and Back.
         /// </summary>
         public PrivoVanScene Scene
         {
@@ -35,6 +38,9 @@ namespace DorriRo.iOS.BookViewer
             View.AddSubview(TableView());
             View.AddSubview(generationButton);
             View.AddSubview(clearButton);
+            UIButton back = new UIButton(new CGRect(90, 0, 80, 44)) { Tag = BACK_BUTTON_TAG };
+            back.TouchUpInside += delegate { Back(); };
+            View.AddSubview(back);
         }
 
         public UITableView TableView()
@@ -44,9 +50,9 @@ namespace DorriRo.iOS.BookViewer
                 tableView = new UITableView(new CGRect(0, 44, UIScreen.MainScreen.Bounds.Width, UIScreen.MainScreen.Bounds.Height - 44));
                 tableView.DataSource = new CatalogTableviewDatasource(this);
                 tableView.Delegate = new CatalogTableviewDelegate(this);
-                generationButton = new UIButton(new CGRect(0, 0, 80, 44));
+                generationButton = new UIButton(new CGRect(0, 0, 80, 44)) { Tag = GENERATE_BUTTON_TAG };
                 generationButton.TouchUpInside += delegate { GenerateOutlines(); };
-                clearButton = new UIButton(new CGRect(UIScreen.MainScreen.Bounds.Width - 80, 0, 80, 44));
+                clearButton = new UIButton(new CGRect(UIScreen.MainScreen.Bounds.Width - 80, 0, 80, 44)) { Tag = CLEAR_BUTTON_TAG };
                 clearButton.TouchUpInside += delegate { ClearOutline(); };
             }
             return tableView;

@@ -14,7 +14,8 @@ namespace DorriRo.iOS.BookViewer
 		public int NavType { get; set; }
 
 		/// <summary>
-		/// Set after contentDelegate: builds the tabs and gives the catalogue and the bookmarks the scene and its lists.
+		/// Set after contentDelegate and NavType: builds the tabs, selects the NavType one and gives the catalogue and the
+		/// bookmarks the scene and its lists.
 		/// </summary>
 		public PrivoVanScene Scene
 		{
@@ -22,6 +23,7 @@ namespace DorriRo.iOS.BookViewer
 			set {
 				scene = value;
 				InitViewController ();
+				tabBarController.SelectedIndex = NavType == NavTypeViewController.NavTypeBookmark ? 1 : 0;
 				catalogViewController.Scene = value;
 				NSMutableArray outlines = contentDelegate != null ? contentDelegate.GetOutline () : null;
 				if (outlines != null && outlines.Count > 0 && catalogViewController.currentGenerateOutlineStatus == BookViewer.GenerateOutline.NONE) {

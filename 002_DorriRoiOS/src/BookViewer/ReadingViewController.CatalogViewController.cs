@@ -227,9 +227,9 @@ namespace DorriRo.iOS.BookViewer
         [Export("GenerateOutlines")]
         private void GenerateOutlines()
         {
-            // Both this and ClearOutline only call DeleteOutline, and only once the table exists.
+            // Generates the outline (and ClearOutline deletes it), only once the table exists.
             if (this.tableView != null)
-                this.catalogDelegate.DeleteOutline();
+                this.catalogDelegate.GenerateOutline();
         }
 
         [Export("ClearOutline")]

@@ -608,6 +608,9 @@ namespace DorriRo.iOS.BookViewer
                 readingContentsViewController.NavType = NavTypeViewController.NavTypeBookmark;
             readingContentsViewController.contentDelegate = this;
             readingContentsViewController.Scene = this.Scene;
+            // While the contents view is shown, its catalogue hears the outline's progress (ReadingSceneDelegate posts it).
+            NSNotificationCenter.DefaultCenter.AddObserver(readingContentsViewController.catalogViewController, new Selector("ProcessingOutline:"), new NSString(CatalogNotificationMessage.ProcessingCatalogNotification), null);
+            NSNotificationCenter.DefaultCenter.AddObserver(readingContentsViewController.catalogViewController, new Selector("CompleteGeneratingOutline"), new NSString(CatalogNotificationMessage.CompletingCatalogNotification), null);
             readingContentsViewController.catalogViewController.ScrolltoCurrentIndexRow(row);
 
             //progress通过监视器获得
@@ -953,6 +956,7 @@ namespace DorriRo.iOS.BookViewer
 
         public void DismissReadingContents()
         {
+            NSNotificationCenter.DefaultCenter.RemoveObserver(readingContentsViewController?.catalogViewController);
             this.DismissViewController(false, null);
             // Calls ViewWillAppear by hand after dismissing the contents view.
             ViewWillAppear(true);
@@ -1025,6 +1029,19 @@ namespace DorriRo.iOS.BookViewer
             public override void DidAnnotated(nint type)
             {
                 viewCon.ShowAndHideMenu(false);
+            }
+
+            // The outline's progress and completion go to the catalogue as its notifications.
+            public override void ProcessingCatalog(nfloat percent)
+            {
+                NSMutableDictionary info = new NSMutableDictionary();
+                info[CatalogNotificationMessage.ProcessingCatalogNotification] = NSNumber.FromFloat((float)percent);
+                NSNotificationCenter.DefaultCenter.PostNotificationName(CatalogNotificationMessage.ProcessingCatalogNotification, info);
+            }
+
+            public override void CompletedCatalog()
+            {
+                NSNotificationCenter.DefaultCenter.PostNotificationName(CatalogNotificationMessage.CompletingCatalogNotification, null);
             }
 
             public override void ChangedStrategy()
