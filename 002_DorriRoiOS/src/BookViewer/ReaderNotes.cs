@@ -101,7 +101,7 @@ namespace DorriRo.iOS.BookViewer
         }
 
         /// <summary>
-        /// Takes the book's notes on that page with that content off the book; returns how many.
+        /// Deletes the book's notes on that page with that content; returns how many.
         /// </summary>
         public static nint DeleteNote(UserNotefulItem item)
         {
@@ -112,11 +112,20 @@ namespace DorriRo.iOS.BookViewer
                 .Where((r) => r.Type == NOTE_TYPE && r.PageNum == item.Page && r.Content == item.Content).ToList();
             foreach (FileAnnotationsInfo row in rows)
             {
-                // DatabaseOperate has no delete for annotations: the row is detached from its book.
-                row.FileID = -1;
-                Wait(() => db.UpdateFileAnnotations(row));
+                Wait(() => db.DeleteFileAnnotations(row));
             }
             return rows.Count;
+        }
+
+        /// <summary>
+        /// The book's notes, oldest first; none when the book is not in the catalogue.
+        /// </summary>
+        public static List<FileAnnotationsInfo> SelectNotes(string bookPath)
+        {
+            DatabaseOperate db = DatabaseOperate.GetInstance;
+            FileInfo file = Wait(() => db.SelectFileByFilePath(bookPath));
+            if (file == null) return new List<FileAnnotationsInfo>();
+            return Wait(() => db.SelectAllFileAnnotationsByFileID(file.FileID)).Where((r) => r.Type == NOTE_TYPE).OrderBy((r) => r.AnnID).ToList();
         }
     }
 }

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using UIKit;
 using Foundation;
 using CoreGraphics;
 using Xamarin.Forms;
 
+using DorriRo.Database.Models;
 using DorriRo.Localization;
 
 using PrivoVan.iOS;
@@ -166,6 +168,57 @@ namespace DorriRo.iOS.BookViewer
                 if (indexPath.Row < 0 || indexPath.Row >= RowsInSection(tableView, 0)) return null;
                 UITableViewCell cell = new UITableViewCell(UITableViewCellStyle.Default, "BookmarkCell");
                 cell.TextLabel.Text = bookmarkViewCon.bookmarksArray.GetItem<NSMutableDictionary>((nuint)indexPath.Row).GetString("metaContent");
+                return cell;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The annotation tab: the book's notes from the catalogue's annotation table, one a row (its content).
+    /// </summary>
+    public class ReadingAnnotationViewController : UIViewController
+    {
+        public UITableView tableView;
+        public List<FileAnnotationsInfo> notes = new List<FileAnnotationsInfo>();
+        private string bookPath;
+
+        public ReadingAnnotationViewController(string bookPath)
+        {
+            this.bookPath = bookPath;
+            tableView = new UITableView(new CGRect(0, 44, UIScreen.MainScreen.Bounds.Width, UIScreen.MainScreen.Bounds.Height - 44));
+            tableView.DataSource = new AnnotationTableviewDatasource(this);
+        }
+
+        public override void LoadView()
+        {
+            View = new UIView(UIScreen.MainScreen.Bounds);
+            View.AddSubview(tableView);
+        }
+
+        public void ReloadData()
+        {
+            notes = DatabaseHandler.SelectNotes(bookPath);
+            tableView.ReloadData();
+        }
+
+        public class AnnotationTableviewDatasource : UITableViewDataSource
+        {
+            private ReadingAnnotationViewController annViewCon;
+            public AnnotationTableviewDatasource(ReadingAnnotationViewController con)
+            {
+                annViewCon = con;
+            }
+
+            public override nint RowsInSection(UITableView tableView, nint section)
+            {
+                return annViewCon.notes.Count;
+            }
+
+            public override UITableViewCell GetCell(UITableView tableView, NSIndexPath indexPath)
+            {
+                if (indexPath.Row < 0 || indexPath.Row >= annViewCon.notes.Count) return null;
+                UITableViewCell cell = new UITableViewCell(UITableViewCellStyle.Default, "AnnotationCell");
+                cell.TextLabel.Text = annViewCon.notes[(int)indexPath.Row].Content;
                 return cell;
             }
         }

@@ -55,6 +55,8 @@ namespace DorriRo.iOS.BookViewer
 				catalogViewController.tableView.ReloadData ();
 			if (bookmarkViewController != null && bookmarkViewController.Scene != null)
 				bookmarkViewController.DidModifyBookmarks (null);
+			if (annViewController != null && annViewController.TopViewController is ReadingAnnotationViewController)
+				((ReadingAnnotationViewController)annViewController.TopViewController).ReloadData ();
 		}
 
 		#region ICatalogDelegate, IBookmarkDelegate Members

@@ -181,7 +181,9 @@ namespace DorriRo.iOS.BookViewer
 
         public UIViewController GetAnnotationTableViewController()
         {
-            return new UIViewController();
+            ReadingAnnotationViewController annotations = new ReadingAnnotationViewController(BookInfo.BookPathOrganized(bookPath));
+            annotations.ReloadData();
+            return annotations;
         }
 
         #endregion

@@ -743,7 +743,7 @@ namespace DorriRo.iOS.BookViewer
             hand_write_view.View.Frame = new CGRect(new CGPoint(0, this.WindowHeight - 200), size);
 
             // The top and bottom menu bars move off-screen without animation, and the menu is
-            // marked hidden without touching nslock.
+            // marked hidden; the lock a shown menu holds is released.
             this.View.ViewWithTag(7900).Frame =
                 (RectangleF)new CGRect(
                     this.View.ViewWithTag(7900).Frame.X,
@@ -758,6 +758,7 @@ namespace DorriRo.iOS.BookViewer
                     this.View.ViewWithTag(7901).Frame.Width,
                     this.View.ViewWithTag(7901).Frame.Height);
 
+            if (isShowMenu) nslock.Unlock();
             isShowMenu = false;
             this.AddChildViewController(hand_write_view);
             // The index comes from the superview's subview count but is used in this view.
@@ -797,9 +798,8 @@ namespace DorriRo.iOS.BookViewer
             {
                 HandWriteViewController hand_write_view = new HandWriteViewController();
                 hand_write_view.IsNewNote = false;
-                // A new Note annotation is created even when editing, so IsNewNote=false is what
-                // marks this as an edit.
-                Annotation annotation = Scene.CreateAnnotation(CFAnnotationType.Note);
+                // The selected note itself is edited; IsNewNote=false marks this as an edit.
+                Annotation annotation = anns.GetItem<Annotation>(0);
                 hand_write_view.Delegate = this;
                 hand_write_view.Scene = this.Scene;
                 hand_write_view.UpdateFrame = delegate
@@ -829,6 +829,7 @@ namespace DorriRo.iOS.BookViewer
                         this.View.ViewWithTag(7901).Frame.Width,
                         this.View.ViewWithTag(7901).Frame.Height);
 
+                if (isShowMenu) nslock.Unlock();
                 isShowMenu = false;
                 this.AddChildViewController(hand_write_view);
                 this.View.InsertSubview(hand_write_view.View, this.View.Superview.Subviews.Length - 1);
@@ -867,6 +868,7 @@ namespace DorriRo.iOS.BookViewer
                     this.View.ViewWithTag(7901).Frame.Width,
                     this.View.ViewWithTag(7901).Frame.Height);
 
+            if (isShowMenu) nslock.Unlock();
             isShowMenu = false;
             // Unlike note input, drawing sets IsFullScreenY and positions through showHandView
             // using the screen height.

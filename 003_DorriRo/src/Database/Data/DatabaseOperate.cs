@@ -173,6 +173,12 @@ namespace DorriRo.Database.Data
             return await database.UpdateAsync(items);
         }
 
+        // 单条批注数据的删除（按 AnnID）
+        public async Task<int> DeleteFileAnnotations(FileAnnotationsInfo items)
+        {
+            return await database.DeleteAsync(items);
+        }
+
         ///****************************  FileHistoryInfoItem相关  *************************///
         // 无条件的查询指定历史文件的信息
         public async Task<FileHistoryInfoItem> SelectFileHistoryInfoItemByFileID(int FileID)
