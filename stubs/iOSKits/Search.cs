@@ -114,7 +114,7 @@ namespace Search.iOS
 		public UILabel NotificationView { get; } = new UILabel { Text = "No results", Hidden = true };
 		public void HiddenNotificationView() => NotificationView.Hidden = true;
 
-		SearchText Session => SearchText ?? ReadingSearchHelper.SearchText;
+		SearchText Session => SearchText;
 		SearchTextDelegate Listener => Delegate ?? Session?.Delegate;
 
 		public override void LoadView()
