@@ -14,7 +14,8 @@ namespace DorriRo.iOS.BookViewer
 		public int NavType { get; set; }
 
 		/// <summary>
-		/// Set after contentDelegate: builds the tabs and gives the catalogue and the bookmarks the scene and its lists.
+		/// Set after contentDelegate and NavType: builds the tabs, selects the NavType one and gives the catalogue and the
+		/// bookmarks the scene and its lists.
 		/// </summary>
 		public PrivoVanScene Scene
 		{
@@ -22,6 +23,7 @@ namespace DorriRo.iOS.BookViewer
 			set {
 				scene = value;
 				InitViewController ();
+				tabBarController.SelectedIndex = NavType == NavTypeViewController.NavTypeBookmark ? 1 : 0;
 				catalogViewController.Scene = value;
 				NSMutableArray outlines = contentDelegate != null ? contentDelegate.GetOutline () : null;
 				if (outlines != null && outlines.Count > 0 && catalogViewController.currentGenerateOutlineStatus == BookViewer.GenerateOutline.NONE) {
@@ -53,6 +55,8 @@ namespace DorriRo.iOS.BookViewer
 				catalogViewController.tableView.ReloadData ();
 			if (bookmarkViewController != null && bookmarkViewController.Scene != null)
 				bookmarkViewController.DidModifyBookmarks (null);
+			if (annViewController != null && annViewController.TopViewController is ReadingAnnotationViewController)
+				((ReadingAnnotationViewController)annViewController.TopViewController).ReloadData ();
 		}
 
 		#region ICatalogDelegate, IBookmarkDelegate Members

@@ -616,6 +616,9 @@ namespace DorriRo.iOS.BookViewer
                 readingContentsViewController.NavType = NavTypeViewController.NavTypeBookmark;
             readingContentsViewController.contentDelegate = this;
             readingContentsViewController.Scene = this.Scene;
+            // While the contents view is shown, its catalogue hears the outline's progress (ReadingSceneDelegate posts it).
+            NSNotificationCenter.DefaultCenter.AddObserver(readingContentsViewController.catalogViewController, new Selector("ProcessingOutline:"), new NSString(CatalogNotificationMessage.ProcessingCatalogNotification), null);
+            NSNotificationCenter.DefaultCenter.AddObserver(readingContentsViewController.catalogViewController, new Selector("CompleteGeneratingOutline"), new NSString(CatalogNotificationMessage.CompletingCatalogNotification), null);
             readingContentsViewController.catalogViewController.ScrolltoCurrentIndexRow(row);
 
             //progress通过监视器获得
@@ -748,7 +751,7 @@ namespace DorriRo.iOS.BookViewer
             hand_write_view.View.Frame = new CGRect(new CGPoint(0, this.WindowHeight - 200), size);
 
             // The top and bottom menu bars move off-screen without animation, and the menu is
-            // marked hidden without touching nslock.
+            // marked hidden; the lock a shown menu holds is released.
             this.View.ViewWithTag(7900).Frame =
                 (RectangleF)new CGRect(
                     this.View.ViewWithTag(7900).Frame.X,
@@ -763,6 +766,7 @@ namespace DorriRo.iOS.BookViewer
                     this.View.ViewWithTag(7901).Frame.Width,
                     this.View.ViewWithTag(7901).Frame.Height);
 
+            if (isShowMenu) nslock.Unlock();
             isShowMenu = false;
             this.AddChildViewController(hand_write_view);
             // The index comes from the superview's subview count but is used in this view.
@@ -802,9 +806,8 @@ namespace DorriRo.iOS.BookViewer
             {
                 HandWriteViewController hand_write_view = new HandWriteViewController();
                 hand_write_view.IsNewNote = false;
-                // A new Note annotation is created even when editing, so IsNewNote=false is what
-                // marks this as an edit.
-                Annotation annotation = Scene.CreateAnnotation(CFAnnotationType.Note);
+                // The selected note itself is edited; IsNewNote=false marks this as an edit.
+                Annotation annotation = anns.GetItem<Annotation>(0);
                 hand_write_view.Delegate = this;
                 hand_write_view.Scene = this.Scene;
                 hand_write_view.UpdateFrame = delegate
@@ -834,6 +837,7 @@ namespace DorriRo.iOS.BookViewer
                         this.View.ViewWithTag(7901).Frame.Width,
                         this.View.ViewWithTag(7901).Frame.Height);
 
+                if (isShowMenu) nslock.Unlock();
                 isShowMenu = false;
                 this.AddChildViewController(hand_write_view);
                 this.View.InsertSubview(hand_write_view.View, this.View.Superview.Subviews.Length - 1);
@@ -872,6 +876,7 @@ namespace DorriRo.iOS.BookViewer
                     this.View.ViewWithTag(7901).Frame.Width,
                     this.View.ViewWithTag(7901).Frame.Height);
 
+            if (isShowMenu) nslock.Unlock();
             isShowMenu = false;
             // Unlike note input, drawing sets IsFullScreenY and positions through showHandView
             // using the screen height.
@@ -954,11 +959,14 @@ namespace DorriRo.iOS.BookViewer
 
         public void DidSelectPage(NSMutableDictionary dic)
         {
+            // The reader moves to the selected bookmark or catalogue position.
+            if (dic != null) this.Scene.GotoPosition(dic);
             this.SetMenuProgressAndBookmark(dic);
         }
 
         public void DismissReadingContents()
         {
+            NSNotificationCenter.DefaultCenter.RemoveObserver(readingContentsViewController?.catalogViewController);
             this.DismissViewController(false, null);
             // Calls ViewWillAppear by hand after dismissing the contents view.
             ViewWillAppear(true);
@@ -972,7 +980,7 @@ namespace DorriRo.iOS.BookViewer
         {
             UIAlertView alert = new UIAlertView(LocaleManager.Instance["Reading_BookMark"], LocaleManager.Instance["reading_bookmark_add_tip"], null, LocaleManager.Instance["Reading_OK"], LocaleManager.Instance["Reading_Cancel_Bookmark"]);
             alert.AlertViewStyle = UIAlertViewStyle.PlainTextInput;
-            ((UITextField)alert.GetTextField(0)).Text = Scene.IsBookMark;
+            ((UITextField)alert.GetTextField(0)).Text = oldTitle;
             ((UITextField)alert.GetTextField(0)).EditingDidBegin += new EventHandler(delegate
             {
                 ((UITextField)alert.GetTextField(0)).SelectAll(this);
@@ -990,11 +998,10 @@ namespace DorriRo.iOS.BookViewer
                 if (e.ButtonIndex == 0)
                 {
                     string title_BookMark = alert.GetTextField(0).Text;
-                    // A new bookmark is created from the entered title. oldTitle and nIndex are
-                    // not used here.
-                    NSMutableDictionary bookmarkInfo = Scene.BookMakeWithTitle(title_BookMark);
+                    // The prompt starts with oldTitle; the bookmark at nIndex takes the entered title.
+                    Scene.EditingBookMarkOldTitle(title_BookMark, nIndex);
                     /* 书签通知更新中心，适应多个View 需要更新数据的问题 */
-                    readingContentsViewController.bookmarkViewController.DidModifyBookmarks(bookmarkInfo);
+                    readingContentsViewController.bookmarkViewController.DidModifyBookmarks(null);
                 }
             });
             alert.Show();
@@ -1032,6 +1039,19 @@ namespace DorriRo.iOS.BookViewer
             public override void DidAnnotated(nint type)
             {
                 viewCon.ShowAndHideMenu(false);
+            }
+
+            // The outline's progress and completion go to the catalogue as its notifications.
+            public override void ProcessingCatalog(nfloat percent)
+            {
+                NSMutableDictionary info = new NSMutableDictionary();
+                info[CatalogNotificationMessage.ProcessingCatalogNotification] = NSNumber.FromFloat((float)percent);
+                NSNotificationCenter.DefaultCenter.PostNotificationName(CatalogNotificationMessage.ProcessingCatalogNotification, info);
+            }
+
+            public override void CompletedCatalog()
+            {
+                NSNotificationCenter.DefaultCenter.PostNotificationName(CatalogNotificationMessage.CompletingCatalogNotification, null);
             }
 
             public override void ChangedStrategy()
