@@ -66,10 +66,10 @@ namespace DorriRo.Tests
         public void DownloadBookReportsProgressAndRegistersTheFile()
         {
             File.WriteAllLines(Path.Combine(AppHost.ServerBooks, "served.cebx"), Enumerable.Range(0, 3000).Select(i => "page " + i));
-            string request = "{\"identifier\":\"served\",\"fileType\":\"Cebx\",\"sourceType\":1,\"downloadURL\":\"" + AppHost.Server.BaseUrl + "/books/served.cebx\"}";
+            string request = "{\"identifier\":\"served\",\"fileType\":\"Cebx\",\"sourceType\":0,\"downloadURL\":\"" + AppHost.Server.BaseUrl + "/books/served.cebx\"}";
             AppHost.Call("DownloadBook", request, null);
             Assert.NotNull(PageHost.WaitForScript(s => s.Contains("notifyDownloadingProgress") && s.Contains("\"status\":2,\"percent\":100"), TimeSpan.FromSeconds(10)));
-            Assert.Contains(PageHost.Scripts, s => s.Contains("\"identifier\":\"served\",\"sourceType\":1,\"fileType\":1"));
+            Assert.Contains(PageHost.Scripts, s => s.Contains("\"identifier\":\"served\",\"sourceType\":0,\"fileType\":1"));
             AppHost.Until(() => LocalBookMgr.GetInstance.BookStatue("served") == StatusType.Downloaded);
             // Opening it finds the same book, not a new one.
             AppHost.Call("OpenBook", "{\"iDentifier\":\"served\"}", "DorriRo.Main.notifyOpenFile");
@@ -90,12 +90,21 @@ namespace DorriRo.Tests
         }
 
         [Fact]
-        public void ADownloadedCfxBookIsRegisteredButItsLicenceIsRefused()
+        public void BorrowedAndCfxBooksAreRegisteredButTheirLicenceIsRefused()
         {
-            File.WriteAllText(Path.Combine(AppHost.ServerBooks, "lent.cfx"), "identifier=lent-1\ncebxPath=/nowhere/lent.cebx\ncvxPath=/nowhere/lent.cvx\n");
+            // A borrowed book and a ticket's book, whose CEBX is there, open only with a licence.
+            File.WriteAllLines(Path.Combine(AppHost.ServerBooks, "borrowed.cebx"), new[] { "page" });
+            AppHost.Call("DownloadBook", "{\"identifier\":\"borrowed\",\"fileType\":\"Cebx\",\"sourceType\":2,\"downloadURL\":\"" + AppHost.Server.BaseUrl + "/books/borrowed.cebx\"}", null);
+            AppHost.Until(() => LocalBookMgr.GetInstance.BookStatue("borrowed") == StatusType.Downloaded);
+            string lent = AppHost.WriteBook("lent.cebx", "page");
+            File.WriteAllText(Path.Combine(AppHost.ServerBooks, "lent.cfx"), "identifier=lent-1\ncebxPath=" + lent + "\ncvxPath=/nowhere/lent.cvx\n");
             AppHost.Call("DownloadBook", "{\"identifier\":\"lent-1\",\"fileType\":\"Cebx\",\"sourceType\":2,\"downloadURL\":\"" + AppHost.Server.BaseUrl + "/books/lent.cfx\"}", null);
             AppHost.Until(() => LocalBookMgr.GetInstance.QueryBookInfo("lent-1") != null);
-            Assert.Equal("/nowhere/lent.cebx", LocalBookMgr.GetInstance.QueryBookInfo("lent-1").CebxFullPath);
+            foreach (string id in new[] { "borrowed", "lent-1" })
+            {
+                Assert.Contains("\"identifier\":\"" + id + "\"", AppHost.Call("OpenBook", "{\"iDentifier\":\"" + id + "\"}", "DorriRo.Main.notifyCloseBook"));
+            }
+            Assert.Equal(lent, LocalBookMgr.GetInstance.QueryBookInfo("lent-1").CebxFullPath);
 
             Assert.Equal("DorriRo.Main.notifyRenewBook({\"_bool\":false})",
                 AppHost.Call("RenewBook", "{\"identifier\":\"lent-1\"}", "DorriRo.Main.notifyRenewBook"));

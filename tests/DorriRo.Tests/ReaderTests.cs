@@ -80,7 +80,7 @@ namespace DorriRo.Tests
             var closed = Closed(rvc);
             Tap(CloseButton(rvc));
             Assert.True(closed.Wait(10000));
-            Assert.Null(Root.PresentedViewController);
+            AppHost.Until(() => Root.PresentedViewController == null);
         }
 
         [Fact]
@@ -104,31 +104,37 @@ namespace DorriRo.Tests
                 int shown = UIAlertView.Shown.Count;
                 JSCallback.GetInstance.EventBookOpened(missing, "missing");
                 var rvc = Presented(missing);
+                var scene = rvc.Scene;
                 var closed = Closed(rvc);
                 Answer(shown, missing, button);
                 Assert.True(closed.Wait(10000));
-                Assert.True(rvc.Scene.IsOpenDocFail);
+                Assert.True(scene.IsOpenDocFail);
+                AppHost.Until(() => Root.PresentedViewController == null);
             }
         }
 
         [Fact]
         public void ATapTogglesTheMenuShowingTheProgressAndAPageTurnUpdatesTheBookmarkIcon()
         {
-            string id = Book("reader-menu.cebx", 8);
-            File.WriteAllText(LocalBookMgr.GetInstance.QueryBookInfo(id).CebxFullPath + ".bookmarks", "5\tmarked\n");
+            string id = Book("reader-menu.cebx", 12);
+            File.WriteAllText(LocalBookMgr.GetInstance.QueryBookInfo(id).CebxFullPath + ".bookmarks", "6\tmarked\n");
             var rvc = Open(id);
             nint[] menu = { 7899, 7900, 7901, 4662 };
             UISlider slider = (UISlider)rvc.View.ViewWithTag(7907);
             rvc.Scene.SingleTap(new CGPoint(10, 10));
             Assert.All(menu, tag => Assert.False(rvc.View.ViewWithTag(tag).Hidden));
-            Assert.Equal(0.125f, slider.Value);
+            Assert.Equal(1 / 12.0, slider.Value, 5);
             Assert.Equal("0 1 2", Text(rvc, 7914) + " " + Text(rvc, 7915) + " " + Text(rvc, 7916));
             Assert.True(rvc.View.ViewWithTag(7904).Hidden);
 
-            rvc.Scene.TouchMovingHorizontal(5, null);
+            rvc.Scene.TouchMovingHorizontal(6, null);
             Assert.Equal("icon_bookmark_sel.png", ((UIButton)rvc.View.ViewWithTag(7908)).CurrentImage.FileName);
-            Assert.Equal("6 / 8", Text(rvc, 7904));
-            Assert.Equal(0.75f, slider.Value);
+            Assert.Equal("7 / 12", Text(rvc, 7904));
+            Assert.Equal(7 / 12.0, slider.Value, 5);
+            // Dragging the slider back to the start shows the first page again.
+            PageHost.RunOnMainThread(() => { slider.Value = 0; slider.SendActionForControlEvents(UIControlEvent.ValueChanged); });
+            Assert.Equal("0 1 2", Text(rvc, 7914) + " " + Text(rvc, 7915) + " " + Text(rvc, 7916));
+            Assert.True(rvc.View.ViewWithTag(7904).Hidden);
             rvc.Scene.SingleTap(new CGPoint(10, 10));
             Assert.All(menu, tag => Assert.True(rvc.View.ViewWithTag(tag).Hidden));
             Close(rvc);
@@ -143,6 +149,7 @@ namespace DorriRo.Tests
             var contents = OpenedContents(rvc);
             NSUserDefaults.StandardUserDefaults.SetString("a", "LinkFile_reader");
             NSUserDefaults.StandardUserDefaults.SetString("b", "reader-kept");
+            rvc.Scene.BookMakeWithTitle("kept");
             Close(rvc);
 
             Assert.Equal(GenerateOutline.COMPLETE, contents.catalogViewController.currentGenerateOutlineStatus);
@@ -152,6 +159,11 @@ namespace DorriRo.Tests
             var file = await AppHost.Database.SelectFileByIDentifier(id);
             AppHost.Until(() => AppHost.Database.SelectFileHistoryInfoItemByFileID(file.FileID).Result.LastPageNumber == 2);
             AppHost.Until(() => AppHost.Server.Uploads.Any(u => u.Body.Contains(id) && u.Body.Contains("\"OperationPage\":\"2\"")));
+
+            // Reopened, the book has its bookmark again.
+            rvc = Open(id);
+            Assert.Equal("kept", ((NSDictionary)rvc.Scene.GetAllBookmarks().Single()).GetString("metaContent"));
+            Close(rvc);
         }
 
         [Fact]
@@ -202,6 +214,7 @@ namespace DorriRo.Tests
             Assert.False(rvc.Scene.IsOpen);
             PageHost.RunOnMainThread(rvc.DidReceiveMemoryWarning);
             Assert.True(closed.Wait(10000));
+            AppHost.Until(() => Root.PresentedViewController == null);
         }
 
         [Fact]
@@ -236,8 +249,9 @@ namespace DorriRo.Tests
 
             rvc = Open(Book("TrialDrive/reader-trial.cebx", 3));
             var contents = OpenedContents(rvc);
+            string trial = rvc.Scene.BookInfo.BookPath;
             Close(rvc);
-            Assert.Contains(Skydrive2.SkydriveLog.Entries, e => e.BookPath == rvc.Scene.BookInfo.BookPath && e.Action == 1 && e.Extra == "");
+            Assert.Contains(Skydrive2.SkydriveLog.Entries, e => e.BookPath == trial && e.Action == 1 && e.Extra == "");
             Assert.Equal(GenerateOutline.NONE, contents.catalogViewController.currentGenerateOutlineStatus);
 
             // The report body's copy under Documents is the same book, kept as its own row.

@@ -45,7 +45,7 @@ namespace DorriRo.iOS.BookViewer
 
         /// <summary>
         /// The core's EventBookOpened: a reader still open lets its scene go (CloseReadingView), and a new one opens
-        /// the book over the app's root.
+        /// the book over the app's root. Once that reader has closed its book, its engine book closes and it leaves the screen.
         /// </summary>
         public static void BookOpened(string bookFullPath, string identifier)
         {
@@ -53,6 +53,12 @@ namespace DorriRo.iOS.BookViewer
             {
                 MessagingCenter.Send<string>(bookFullPath, BookOpenMessages.CloseReadingView);
                 var rvc = new ReadingViewController();
+                MessagingCenter.Subscribe<ReadingViewController, string>(rvc, BookOpenMessages.UIDocumentStateChanged, (sender, state) =>
+                {
+                    if (state != BookOpenMessages.Closed) return;
+                    sender.RemoveScene();
+                    sender.DismissViewController(true, null);
+                }, rvc);
                 rvc.OpenBook(bookFullPath);
                 UIApplication.SharedApplication.KeyWindow.RootViewController.PresentViewController(rvc, true, null);
             });
@@ -98,11 +104,7 @@ namespace DorriRo.iOS.BookViewer
             nfloat height = this.View.Frame.Height;
 
             UIView topBar = new UIView(new CGRect(0, -64, width, 64)) { Tag = 7900, Hidden = true };
-            topBar.AddSubview(MenuButton(new CGRect(8, 20, 44, 44), "icon_back.png", delegate
-            {
-                CloseBook();
-                DismissViewController(true, null);
-            }));
+            topBar.AddSubview(MenuButton(new CGRect(8, 20, 44, 44), "icon_back.png", delegate { CloseBook(); }));
             topBar.AddSubview(new UILabel(new CGRect(60, 20, width - 120, 44)) { Tag = 4662, Text = bookTitle });
             topBar.AddSubview(MenuButton(new CGRect(width - 52, 20, 44, 44), "icon_bookmark.png", delegate { AddBookMark(); }, 7908));
 

@@ -539,8 +539,8 @@ namespace DorriRo.iOS.BookViewer
         private void ChangeProgress(double percent)
         {
             var length = Scene.GetReadingProgress().GetInt("length");
-            // value is the page number for the slider percent. For length 200 at 0.5 it is 100.
-            var value = (int)((double)length * (double)percent);
+            // value is the page number for the slider percent, to the nearest page. For length 200 at 0.5 it is 100.
+            var value = (int)Math.Round((double)length * (double)percent);
             UISlider slider = (UISlider)this.View.ViewWithTag(7907);
             slider.SetValue((float)percent, true);
             // The plain "value / length" label is used for 1 and for 5..length. Values 1–5 also

@@ -73,15 +73,15 @@ namespace DorriRo.JSInvoke
     }
 
     /// <summary>
-    /// Formats a book into its temp directory for display: a CEBX is unpacked page by page, a CVX
-    /// needs its licence from the kit.
+    /// Formats a book into its temp directory for display: a CEBX is unpacked page by page; a book with a
+    /// CVX, or named by a CFX ticket, only through its licence from the kit.
     /// </summary>
     public static class XftTransfer
     {
         public static bool GetFormattedCvxFile(string cebxFullPath, string cvxFullPath, string cfxFullPath, string identifier)
         {
             string directory = JSHelper.GetFormattedCvxTempDirectory(identifier);
-            if (!string.IsNullOrWhiteSpace(cvxFullPath) && System.IO.File.Exists(cvxFullPath))
+            if (!string.IsNullOrWhiteSpace(cvxFullPath) || !string.IsNullOrWhiteSpace(cfxFullPath))
             {
                 return CebxKit.License.DecryptCvx(cvxFullPath, directory);
             }

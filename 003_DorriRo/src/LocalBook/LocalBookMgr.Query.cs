@@ -29,7 +29,9 @@ namespace DorriRo.LocalBook
                 Identifier = file.IDentifier,
                 BookTitle = file.Title,
                 CebxFullPath = file.FilePath,
-                CvxFullPath = file.CvxFilePath
+                // A bought or borrowed book opens through its licence, beside it unless its row names one.
+                CvxFullPath = file.FileSourceID == SourceType.Local || !string.IsNullOrWhiteSpace(file.CvxFilePath)
+                    ? file.CvxFilePath : System.IO.Path.ChangeExtension(file.FilePath, ".cvx")
             };
             // A downloaded book is stored as its CFX ticket, which names the book and licence files.
             if (string.Equals(System.IO.Path.GetExtension(file.FilePath), ".cfx", StringComparison.OrdinalIgnoreCase))
