@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Text.Json;
+using Newtonsoft.Json;
 
 namespace DorriRo.Localization
 {
@@ -17,7 +17,7 @@ namespace DorriRo.Localization
         {
             using (Stream stream = typeof(LocaleManager).Assembly.GetManifestResourceStream("DorriRo.Localization.Strings.json"))
             {
-                strings = stream == null ? new Dictionary<string, string>() : JsonSerializer.Deserialize<Dictionary<string, string>>(stream);
+                strings = stream == null ? new Dictionary<string, string>() : JsonConvert.DeserializeObject<Dictionary<string, string>>(new StreamReader(stream).ReadToEnd());
             }
         }
 

@@ -37,6 +37,7 @@ namespace DorriRo.Download
         /// <summary>
         /// Reads the page's download request; a missing field is left empty, malformed JSON throws.
         /// </summary>
+        [MethodImpl (MethodImplOptions.NoInlining)]
         public static void ParserDownloadingCallbackParams(string json, out short sourceType, out short compressedViewSupport,
             out string identifier, out string fileType, out string description, out string fullPath, out string purchaseUrl,
             out string borrowUrl, out string downloadURL, out string imageURL, out string metaId)
@@ -60,6 +61,7 @@ namespace DorriRo.Download
         /// <summary>
         /// Downloads go to the download folder under the URL's file name.
         /// </summary>
+        [MethodImpl (MethodImplOptions.NoInlining)]
         public static string GetDownloadFileFullPath(string url)
         {
             return Path.Combine(DependencyService.Get<IFolderPath>().GetDownloadFolderFullPath(), Path.GetFileName(new Uri(url).LocalPath));
@@ -68,6 +70,7 @@ namespace DorriRo.Download
         /// <summary>
         /// Saves the resource to its download path, reporting each buffer read and then the saved file.
         /// </summary>
+        [MethodImpl (MethodImplOptions.NoInlining)]
         public static async Task DownloadHttpResource(string url, CancellationToken token, string metaID, IProgress<DownloadBytesProgress> progress)
         {
             string fileFullPath = GetDownloadFileFullPath(url);
@@ -96,6 +99,7 @@ namespace DorriRo.Download
         /// <summary>
         /// Sends the CVX (licence) request to the licence server; true when it answers "OK".
         /// </summary>
+        [MethodImpl (MethodImplOptions.NoInlining)]
         public static Task<bool> GetCvxRequest(string cvxUrl, string cvxRequest)
         {
             return Http.HttpHelper.PostResultJsonAsync(string.IsNullOrEmpty(cvxUrl) ? URIConfig.LicenseCvxUri : cvxUrl, cvxRequest);

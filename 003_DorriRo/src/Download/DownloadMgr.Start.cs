@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using DorriRo.Database.Models;
 
 namespace DorriRo.Download
@@ -14,6 +15,7 @@ namespace DorriRo.Download
         FileType currentFileType;
         string currentFullPath;
 
+        [MethodImpl (MethodImplOptions.NoInlining)]
         public void StartDownload(string identifier, string fileType, short sourceType, short compressedViewSupport, string description,
             string fullPath, string purchaseUrl, string borrowUrl, string downloadURL, string imageURL, string metaId)
         {
@@ -26,6 +28,7 @@ namespace DorriRo.Download
             Download(downloadURL, metaId);
         }
 
+        [MethodImpl (MethodImplOptions.NoInlining)]
         void test()
         {
             Download(DownloadHelper.ImageToDownload, "");

@@ -39,9 +39,6 @@ namespace DorriRo.UploadBookProgress
 
     public class ResourceModel
     {
-        public string ResourceID { get; set; }
-        public string ResourceName { get; set; }
-        public string ResourceFormat { get; set; }
     }
 
     /// <summary>

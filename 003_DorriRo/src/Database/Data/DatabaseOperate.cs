@@ -161,6 +161,12 @@ namespace DorriRo.Database.Data
             return await database.Table<FileAnnotationsInfo>().Where(f => f.FileID == FileID && f.Type == 1).ToListAsync();
         }
 
+        // 所有批注中最大的AnnID，没有批注时为0
+        public async Task<int> SelectMaxAnnID()
+        {
+            return (await database.Table<FileAnnotationsInfo>().OrderByDescending(f => f.AnnID).FirstOrDefaultAsync())?.AnnID ?? 0;
+        }
+
         // 根据指定条件查询文件批注的信息。
         public async Task<List<FileAnnotationsInfo>> SelectFileAnnotationsBy(int FileID)
         {
@@ -295,13 +301,8 @@ namespace DorriRo.Database.Data
         {
             return path != null && path.StartsWith("file://") ? path.Substring("file://".Length) : path;
         }
-        // keepCurrent为true且已读出该路径时不重新读取
         public async Task UpdateTableInfoField(bool keepCurrent, string path)
         {
-            if (keepCurrent && tableInfo.ContainsKey("Path") && tableInfo["Path"] == path)
-            {
-                return;
-            }
             tableInfo.Clear();
             infoTableTitle = null;
             FileInfo file = await SelectFileByFilePath(path);
