@@ -7,11 +7,7 @@ using ObjCRuntime;
 [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface)]
 public sealed class BaseTypeAttribute : Attribute
 {
-	public BaseTypeAttribute(Type t) { BaseType = t; }
-	public Type BaseType { get; }
-	public string Name { get; set; }
-	public Type[] Events { get; set; }
-	public string[] Delegates { get; set; }
+	public BaseTypeAttribute(Type t) { }
 }
 
 [AttributeUsage(AttributeTargets.All)]
@@ -23,8 +19,7 @@ public sealed class OverrideAttribute : Attribute { }
 [AttributeUsage(AttributeTargets.All)]
 public sealed class WrapAttribute : Attribute
 {
-	public WrapAttribute(string methodName) { MethodName = methodName; }
-	public string MethodName { get; }
+	public WrapAttribute(string methodName) { }
 }
 
 namespace Foundation
@@ -32,37 +27,28 @@ namespace Foundation
 	[AttributeUsage(AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Constructor | AttributeTargets.Interface | AttributeTargets.Class, AllowMultiple = true)]
 	public class ExportAttribute : Attribute
 	{
-		public ExportAttribute() { }
 		public ExportAttribute(string selector) { Selector = selector; }
-		public ExportAttribute(string selector, ArgumentSemantic semantic) { Selector = selector; ArgumentSemantic = semantic; }
+		public ExportAttribute(string selector, ArgumentSemantic semantic) { Selector = selector; }
 		public string Selector { get; set; }
-		public ArgumentSemantic ArgumentSemantic { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface)]
 	public sealed class RegisterAttribute : Attribute
 	{
-		public RegisterAttribute() { }
 		public RegisterAttribute(string name) { Name = name; }
-		public RegisterAttribute(string name, bool isWrapper) { Name = name; IsWrapper = isWrapper; }
+		public RegisterAttribute(string name, bool isWrapper) { Name = name; }
 		public string Name { get; set; }
-		public bool IsWrapper { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Property)]
 	public sealed class OutletAttribute : Attribute
 	{
 		public OutletAttribute() { }
-		public OutletAttribute(string name) { Name = name; }
-		public string Name { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface)]
 	public sealed class ModelAttribute : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface, AllowMultiple = true)]
-	public sealed class ProtocolAttribute : Attribute
-	{
-		public string Name { get; set; }
-	}
+	public sealed class ProtocolAttribute : Attribute { }
 }

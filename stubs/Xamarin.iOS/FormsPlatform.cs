@@ -72,7 +72,7 @@ namespace Xamarin.Forms.Platform.iOS
 	/// <summary>
 	/// Plays the app's web page. The WebView is Application.Current.MainPage's (a NavigationPage's root) ContentPage
 	/// content. Navigate hands it a navigation as the page would make it; every script the app evaluates
-	/// (WebView.Eval / EvaluateJavaScriptAsync) is collected in Scripts.
+	/// (WebView.Eval) is collected in Scripts.
 	/// </summary>
 	public static class PageHost
 	{
@@ -183,7 +183,6 @@ namespace Xamarin.Forms.Platform.iOS
 			}
 			var controller = (IWebViewController)webView;
 			controller.EvalRequested += (s, e) => Record(e.Script);
-			controller.EvaluateJavaScriptRequested += script => { Record(script); return Task.FromResult<string>(null); };
 		}
 
 		static void Record(string script)

@@ -75,9 +75,7 @@ namespace Foundation
 		public NSObject() { }
 		public void InvokeOnMainThread(Action action) => MainThread.Invoke(action);
 		public void BeginInvokeOnMainThread(Action action) => MainThread.Post(action);
-		public bool IsDisposed { get; private set; }
-		public void Dispose() { Dispose(true); GC.SuppressFinalize(this); }
-		protected virtual void Dispose(bool disposing) { IsDisposed = true; }
+		public void Dispose() { GC.SuppressFinalize(this); }
 		public virtual bool Equals(NSObject other) => ReferenceEquals(this, other);
 		public override bool Equals(object obj) => obj is NSObject o && Equals(o);
 		public override int GetHashCode() => base.GetHashCode();
@@ -98,7 +96,6 @@ namespace Foundation
 			value = encoding == NSStringEncoding.Unicode ? Encoding.Unicode.GetString(bytes)
 				: encoding == NSStringEncoding.ASCIIStringEncoding ? Encoding.ASCII.GetString(bytes) : Encoding.UTF8.GetString(bytes);
 		}
-		public nint Length => value.Length;
 		public static explicit operator NSString(string str) => str == null ? null : new NSString(str);
 		public static implicit operator string(NSString str) => str?.value;
 		public override bool Equals(NSObject other) => other is NSString s && s.value == value;
@@ -106,7 +103,7 @@ namespace Foundation
 		public override string Description => value;
 	}
 
-	public sealed class NSNumber : NSObject, IComparable<NSNumber>
+	public sealed class NSNumber : NSObject
 	{
 		readonly object value; // int, long, float, double or bool
 		NSNumber(object v) { value = v; }
@@ -126,10 +123,6 @@ namespace Foundation
 		public nint NIntValue => (nint)Int64Value;
 		public float FloatValue => (float)AsDouble;
 		public double DoubleValue => AsDouble;
-		public bool BoolValue => AsDouble != 0;
-		public int CompareTo(NSNumber other) => AsDouble.CompareTo(other.AsDouble);
-		public override bool Equals(NSObject other) => other is NSNumber n && n.AsDouble == AsDouble;
-		public override int GetHashCode() => AsDouble.GetHashCode();
 		// Like NSNumber's description: integers plain, booleans 1/0, floats shortest, invariant culture.
 		public override string Description => value switch
 		{
@@ -144,16 +137,12 @@ namespace Foundation
 	{
 		readonly byte[] bytes;
 		NSData(byte[] b) { bytes = b; }
-		public static NSData FromArray(byte[] buffer) => new NSData((byte[])buffer.Clone());
 		public static NSData FromString(string s) => new NSData(Encoding.UTF8.GetBytes(s));
-		public nuint Length => (nuint)bytes.Length;
 		public byte[] ToArray() => (byte[])bytes.Clone();
-		public override string Description => Encoding.UTF8.GetString(bytes);
 	}
 
 	public class NSError : NSObject
 	{
-		public NSError() { }
 		public NSError(string description) { LocalizedDescription = description; }
 		public string LocalizedDescription { get; }
 		public override string Description => LocalizedDescription ?? base.Description;
@@ -162,10 +151,8 @@ namespace Foundation
 	public class NSUrl : NSObject
 	{
 		readonly string url;
-		public NSUrl(string urlString) { url = urlString; }
 		public NSUrl(string path, bool isDir) { url = new Uri(System.IO.Path.GetFullPath(path)).AbsoluteUri + (isDir && !path.EndsWith("/") ? "/" : ""); }
 		public static NSUrl FromFilename(string path) => new NSUrl(path, false);
-		public string AbsoluteString => url;
 		public string Path => Uri.TryCreate(url, UriKind.Absolute, out var u) ? (u.IsFile ? u.LocalPath.TrimEnd('/') : Uri.UnescapeDataString(u.AbsolutePath)) : url;
 		public override bool Equals(NSObject other) => other is NSUrl u && u.url == url;
 		public override int GetHashCode() => url.GetHashCode();
@@ -193,29 +180,20 @@ namespace Foundation
 	{
 		protected readonly Dictionary<NSObject, NSObject> items = new Dictionary<NSObject, NSObject>();
 		public NSDictionary() { }
-		public nuint Count => (nuint)items.Count;
 		public NSObject[] Keys => items.Keys.ToArray();
-		public NSObject[] Values => items.Values.ToArray();
 		public NSObject ObjectForKey(NSObject key) => key != null && items.TryGetValue(key, out var v) ? v : null;
 		public bool ContainsKey(NSObject key) => key != null && items.ContainsKey(key);
 		public virtual NSObject this[NSObject key] { get => ObjectForKey(key); set => throw new NotSupportedException("NSDictionary is immutable"); }
-		public virtual NSObject this[NSString key] { get => ObjectForKey(key); set => throw new NotSupportedException("NSDictionary is immutable"); }
 		public virtual NSObject this[string key] { get => ObjectForKey(new NSString(key)); set => throw new NotSupportedException("NSDictionary is immutable"); }
 		public IEnumerator<KeyValuePair<NSObject, NSObject>> GetEnumerator() => items.ToList().GetEnumerator();
 		IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-		public override string Description => PropertyList.OpenStep(this);
 	}
 
 	public class NSMutableDictionary : NSDictionary
 	{
 		public NSMutableDictionary() { }
 		public override NSObject this[NSObject key] { get => ObjectForKey(key); set => Store(key, value); }
-		public override NSObject this[NSString key] { get => ObjectForKey(key); set => Store(key, value); }
 		public override NSObject this[string key] { get => ObjectForKey(new NSString(key)); set => Store(new NSString(key), value); }
-		public void Add(NSObject key, NSObject value) => Store(key, value);
-		public void SetValueForKey(NSObject value, NSString key) => Store(key, value);
-		public bool Remove(NSObject key) => items.Remove(key);
-		public void RemoveAllObjects() => items.Clear();
 		void Store(NSObject key, NSObject value)
 		{
 			if (key == null) throw new ArgumentNullException(nameof(key));
@@ -231,16 +209,12 @@ namespace Foundation
 		public T GetItem<T>(nuint index) where T : NSObject => (T)items[checked((int)index)];
 		public IEnumerator<NSObject> GetEnumerator() => items.ToList().GetEnumerator();
 		IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-		public override string Description => PropertyList.OpenStep(this);
 	}
 
 	public class NSMutableArray : NSArray
 	{
 		public NSMutableArray() { }
 		public void Add(NSObject obj) => items.Add(obj ?? throw new ArgumentNullException(nameof(obj)));
-		public void Insert(NSObject obj, nint index) => items.Insert(checked((int)index), obj ?? throw new ArgumentNullException(nameof(obj)));
-		public void RemoveObject(nint index) => items.RemoveAt(checked((int)index));
-		public void RemoveAllObjects() => items.Clear();
 	}
 
 	public class NSIndexPath : NSObject
@@ -251,7 +225,6 @@ namespace Foundation
 		public nint Section { get; }
 		public override bool Equals(NSObject other) => other is NSIndexPath p && p.Row == Row && p.Section == Section;
 		public override int GetHashCode() => HashCode.Combine(Row, Section);
-		public override string Description => $"{{section = {Section}, row = {Row}}}";
 	}
 
 	/// <summary>User defaults kept in memory for the life of the process.</summary>
@@ -264,7 +237,6 @@ namespace Foundation
 		public void SetInt(nint value, string defaultName) => Set(defaultName, NSNumber.FromNInt(value));
 		public void SetString(string value, string defaultName) => Set(defaultName, new NSString(value));
 		public NSObject ValueForKey(NSString key) { lock (values) return values.TryGetValue(key, out var v) ? v : null; }
-		public bool BoolForKey(string defaultName) => (ValueForKey(new NSString(defaultName)) as NSNumber)?.BoolValue ?? false;
 		public nint IntForKey(string defaultName) => (ValueForKey(new NSString(defaultName)) as NSNumber)?.NIntValue ?? 0;
 		public string StringForKey(string defaultName) => ValueForKey(new NSString(defaultName))?.ToString();
 		public void RemoveObject(string defaultName) { lock (values) values.Remove(defaultName); }
@@ -279,10 +251,8 @@ namespace Foundation
 
 	public class NSNotification : NSObject
 	{
-		public NSNotification(string name, NSObject obj, NSDictionary userInfo) { Name = name; Object = obj; UserInfo = userInfo; }
-		public string Name { get; }
+		public NSNotification(NSObject obj) { Object = obj; }
 		public NSObject Object { get; }
-		public NSDictionary UserInfo { get; }
 	}
 
 	/// <summary>Delivers posted notifications synchronously, on the posting thread, to blocks or exported selectors.</summary>
@@ -309,10 +279,9 @@ namespace Foundation
 			lock (entries) entries.Add(new Entry { Observer = observer, Name = aName, Sender = anObject, Action = call });
 		}
 
-		public void PostNotificationName(string aName, NSObject anObject) => PostNotificationName(aName, anObject, null);
-		public void PostNotificationName(string aName, NSObject anObject, NSDictionary aUserInfo)
+		public void PostNotificationName(string aName, NSObject anObject)
 		{
-			var notification = new NSNotification(aName, anObject, aUserInfo);
+			var notification = new NSNotification(anObject);
 			Entry[] targets;
 			lock (entries) targets = entries.Where(e => (e.Name == null || e.Name == aName) && (e.Sender == null || ReferenceEquals(e.Sender, anObject))).ToArray();
 			foreach (var e in targets) e.Action(notification);
@@ -337,8 +306,6 @@ namespace Foundation
 			return t;
 		}
 		public static NSTimer CreateScheduledTimer(TimeSpan when, Action<NSTimer> action) => CreateScheduledTimer(when.TotalSeconds, false, action);
-		public static NSTimer CreateRepeatingScheduledTimer(TimeSpan when, Action<NSTimer> action) => CreateScheduledTimer(when.TotalSeconds, true, action);
-		public bool IsValid => valid;
 		public void Invalidate() { valid = false; timer?.Dispose(); }
 	}
 

@@ -59,31 +59,22 @@ namespace ObjCRuntime
 
 	public class Class
 	{
-		static Class() { Handles.EnsureRegistered(); }
-		public Class(string name) { Name = name; Handle = GetHandle(name); }
-		public string Name { get; }
-		public IntPtr Handle { get; }
 		public static IntPtr GetHandle(string name) => Handles.Get("class:", name);
 	}
 
 	public class Selector
 	{
 		static Selector() { Handles.EnsureRegistered(); }
-		public Selector(string name) { Name = name; Handle = GetHandle(name); }
+		public Selector(string name) { Name = name; }
 		public string Name { get; }
-		public IntPtr Handle { get; }
 		public static IntPtr GetHandle(string name) => Handles.Get("sel:", name);
 	}
 
 	/// <summary>One message seen by the native stand-in of objc_msgSend.</summary>
 	public sealed class ObjCMessage
 	{
-		public string Receiver { get; internal set; }   // class name, when the receiver is a Class handle
 		public string Selector { get; internal set; }
-		public IntPtr ReceiverHandle { get; internal set; }
-		public IntPtr SelectorHandle { get; internal set; }
 		public nint Argument { get; internal set; }     // raw first argument (a BOOL reads as 0/1)
-		public long Count { get; internal set; }        // messages sent so far
 		public bool BoolArgument => (int)Argument != 0;
 	}
 
@@ -99,9 +90,9 @@ namespace ObjCRuntime
 		{
 			get
 			{
-				long count = LastMessageNative(out var r, out var s, out var a);
+				long count = LastMessageNative(out _, out var s, out var a);
 				if (count == 0) return null;
-				return new ObjCMessage { ReceiverHandle = r, SelectorHandle = s, Argument = a, Count = count, Receiver = Handles.NameOf(r), Selector = Handles.NameOf(s) };
+				return new ObjCMessage { Argument = a, Selector = Handles.NameOf(s) };
 			}
 		}
 	}

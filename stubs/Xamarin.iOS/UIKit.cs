@@ -37,29 +37,20 @@ namespace UIKit
 	/// <summary>An image by name; one that is not on disk loads as a blank placeholder (never null).</summary>
 	public class UIImage : NSObject
 	{
-		public UIImage(string filename) { FileName = filename; IsPlaceholder = filename == null || !File.Exists(filename); }
+		public UIImage(string filename) { FileName = filename; }
 		public static UIImage FromFile(string filename) => new UIImage(filename);
 		/// <summary>Stand-in extra: the name the image was loaded by, so a test can tell images apart.</summary>
 		public string FileName { get; }
-		/// <summary>Stand-in extra: true when no such file exists and the image is blank.</summary>
-		public bool IsPlaceholder { get; }
-		public override string Description => "<UIImage " + FileName + ">";
 	}
 
 	public class UIColor : NSObject
 	{
-		UIColor(nfloat r, nfloat g, nfloat b, nfloat a, UIImage pattern) { Red = r; Green = g; Blue = b; Alpha = a; PatternImage = pattern; }
-		public static UIColor FromRGBA(nfloat red, nfloat green, nfloat blue, nfloat alpha) => new UIColor(red, green, blue, alpha, null);
-		public static UIColor FromPatternImage(UIImage image) => new UIColor(0, 0, 0, 1, image);
+		UIColor(UIImage pattern) { PatternImage = pattern; }
+		public static UIColor FromRGBA(nfloat red, nfloat green, nfloat blue, nfloat alpha) => new UIColor(null);
+		public static UIColor FromPatternImage(UIImage image) => new UIColor(image);
 		public static UIColor Clear => FromRGBA(0, 0, 0, 0);
-		public nfloat Red { get; }
-		public nfloat Green { get; }
-		public nfloat Blue { get; }
-		public nfloat Alpha { get; }
 		/// <summary>The image of a pattern colour, else null.</summary>
 		public UIImage PatternImage { get; }
-		public override bool Equals(NSObject o) => o is UIColor c && c.Red == Red && c.Green == Green && c.Blue == Blue && c.Alpha == Alpha && c.PatternImage == PatternImage;
-		public override int GetHashCode() => HashCode.Combine(Red, Green, Blue, Alpha);
 	}
 
 	public class UIView : UIResponder
@@ -110,7 +101,6 @@ namespace UIKit
 
 		/// <summary>Applies the changes at once; nothing is animated.</summary>
 		public static void Animate(double duration, Action animation) => animation?.Invoke();
-		public static void Animate(double duration, Action animation, Action completion) { animation?.Invoke(); completion?.Invoke(); }
 	}
 
 	/// <summary>A control: handlers registered for events run when those events are sent.</summary>
@@ -119,7 +109,6 @@ namespace UIKit
 		readonly List<(EventHandler handler, UIControlEvent events)> targets = new List<(EventHandler, UIControlEvent)>();
 		public UIControl() { }
 		public UIControl(CGRect frame) : base(frame) { }
-		public bool Enabled { get; set; } = true;
 
 		public void AddTarget(EventHandler notification, UIControlEvent events) { lock (targets) targets.Add((notification, events)); }
 		public void RemoveTarget(EventHandler notification, UIControlEvent events)
@@ -139,15 +128,11 @@ namespace UIKit
 
 	public class UIButton : UIControl
 	{
-		readonly Dictionary<UIControlState, string> titles = new Dictionary<UIControlState, string>();
 		readonly Dictionary<UIControlState, UIImage> images = new Dictionary<UIControlState, UIImage>();
-		public UIButton() { }
 		public UIButton(CGRect frame) : base(frame) { }
-		public void SetTitle(string title, UIControlState forState) => titles[forState] = title;
+		public void SetTitle(string title, UIControlState forState) { }
 		public void SetImage(UIImage image, UIControlState forState) => images[forState] = image;
-		public string Title(UIControlState state) => titles.TryGetValue(state, out var t) ? t : null;
 		public UIImage ImageForState(UIControlState state) => images.TryGetValue(state, out var i) ? i : null;
-		public string CurrentTitle => Title(UIControlState.Normal);
 		public UIImage CurrentImage => ImageForState(UIControlState.Normal);
 	}
 
@@ -168,16 +153,10 @@ namespace UIKit
 		public string Text { get; set; }
 	}
 
-	public class UIImageView : UIView
-	{
-		public UIImageView() { }
-		public UIImageView(CGRect frame) : base(frame) { }
-		public UIImage Image { get; set; }
-	}
+	public class UIImageView : UIView { }
 
 	public class UIActivityIndicatorView : UIView
 	{
-		public UIActivityIndicatorView() { }
 		public UIActivityIndicatorView(CGRect frame) : base(frame) { }
 		public UIActivityIndicatorViewStyle ActivityIndicatorViewStyle { get; set; }
 		public bool IsAnimating { get; private set; }
@@ -193,9 +172,7 @@ namespace UIKit
 		public UITextField(CGRect frame) : base(frame) { }
 		public string Text { get; set; } = "";
 		public event EventHandler EditingDidBegin { add => AddTarget(value, UIControlEvent.EditingDidBegin); remove => RemoveTarget(value, UIControlEvent.EditingDidBegin); }
-		/// <summary>Stand-in extra: true once SelectAll has been called.</summary>
-		public bool AllSelected { get; private set; }
-		public void SelectAll(NSObject sender) => AllSelected = true;
+		public void SelectAll(NSObject sender) { }
 	}
 
 	public class UITableViewCell : UIView
@@ -221,65 +198,39 @@ namespace UIKit
 		public virtual void AccessoryButtonTapped(UITableView tableView, NSIndexPath indexPath) { }
 	}
 
-	/// <summary>Data source and delegate in one, as Xamarin merges them.</summary>
-	public class UITableViewSource : NSObject
-	{
-		public virtual nint NumberOfSections(UITableView tableView) => 1;
-		public virtual nint RowsInSection(UITableView tableview, nint section) => 0;
-		public virtual UITableViewCell GetCell(UITableView tableView, NSIndexPath indexPath) => null;
-		public virtual void CommitEditingStyle(UITableView tableView, UITableViewCellEditingStyle editingStyle, NSIndexPath indexPath) { }
-		public virtual void RowSelected(UITableView tableView, NSIndexPath indexPath) { }
-		public virtual void AccessoryButtonTapped(UITableView tableView, NSIndexPath indexPath) { }
-	}
-
-	/// <summary>A table that asks its data source (DataSource, else Source) for sections, rows and cells.</summary>
+	/// <summary>A table that asks its data source for sections and cells.</summary>
 	public class UITableView : UIView
 	{
 		readonly Dictionary<NSIndexPath, UITableViewCell> cells = new Dictionary<NSIndexPath, UITableViewCell>();
-		nint[] rows = new nint[0];
 		public UITableView() { }
 		public UITableView(CGRect frame) : base(frame) { }
 		public UITableViewDataSource DataSource { get; set; }
 		public UITableViewDelegate Delegate { get; set; }
-		public UITableViewSource Source { get; set; }
 		public bool Editing { get; set; }
 		public void SetEditing(bool editing, bool animated) => Editing = editing;
-		/// <summary>Stand-in extra: the last row ScrollToRow was asked for.</summary>
-		public NSIndexPath ScrolledToRow { get; private set; }
-		public void ScrollToRow(NSIndexPath atIndexPath, UITableViewScrollPosition atScrollPosition, bool animated) => ScrolledToRow = atIndexPath;
+		public void ScrollToRow(NSIndexPath atIndexPath, UITableViewScrollPosition atScrollPosition, bool animated) { }
 
-		public nint NumberOfSections() => DataSource != null ? DataSource.NumberOfSections(this) : Source != null ? Source.NumberOfSections(this) : 1;
-		nint AskRows(nint section) => DataSource != null ? DataSource.RowsInSection(this, section) : Source != null ? Source.RowsInSection(this, section) : 0;
+		public nint NumberOfSections() => DataSource != null ? DataSource.NumberOfSections(this) : 1;
 
-		/// <summary>Forgets the cells and asks the data source again for every section's row count.</summary>
+		/// <summary>Forgets the cells.</summary>
 		public void ReloadData()
 		{
 			lock (cells) cells.Clear();
-			var n = NumberOfSections();
-			var counts = new nint[Math.Max(0, (int)n)];
-			for (int s = 0; s < counts.Length; s++) counts[s] = AskRows(s);
-			rows = counts;
 		}
-
-		/// <summary>Row count of a section as of the last ReloadData.</summary>
-		public nint NumberOfRowsInSection(nint section) => section >= 0 && section < rows.Length ? rows[section] : 0;
 
 		/// <summary>The cell at the index path, from the data source's GetCell (kept until the next ReloadData).</summary>
 		public UITableViewCell CellAt(NSIndexPath ns)
 		{
 			lock (cells) if (cells.TryGetValue(ns, out var c)) return c;
-			var cell = DataSource != null ? DataSource.GetCell(this, ns) : Source?.GetCell(this, ns);
+			var cell = DataSource?.GetCell(this, ns);
 			if (cell != null) lock (cells) cells[ns] = cell;
 			return cell;
 		}
-
-		public UITableViewCell DequeueReusableCell(string identifier) => null;
 	}
 
 	public class UIAlertViewDelegate : NSObject
 	{
 		public virtual void Clicked(UIAlertView alertview, nint buttonIndex) { }
-		public virtual void Dismissed(UIAlertView alertView, nint buttonIndex) { }
 	}
 
 	public class UIButtonEventArgs : EventArgs
@@ -303,7 +254,7 @@ namespace UIKit
 			Title = title;
 			Message = message;
 			Delegate = del;
-			if (cancelButtonTitle != null) CancelButtonIndex = AddButton(cancelButtonTitle);
+			if (cancelButtonTitle != null) AddButton(cancelButtonTitle);
 			foreach (var b in otherButtons ?? new string[0]) if (b != null) AddButton(b);
 		}
 
@@ -315,7 +266,6 @@ namespace UIKit
 		public string Title { get; set; }
 		public string Message { get; set; }
 		public UIAlertViewDelegate Delegate { get; set; }
-		public nint CancelButtonIndex { get; set; } = -1;
 		public nint ButtonCount => buttons.Count;
 		public string ButtonTitle(nint index) => index >= 0 && index < buttons.Count ? buttons[(int)index] : null;
 		public nint AddButton(string title) { buttons.Add(title); return buttons.Count - 1; }
@@ -336,18 +286,15 @@ namespace UIKit
 		public UITextField GetTextField(nint textFieldIndex) => fields != null && textFieldIndex >= 0 && textFieldIndex < fields.Length ? fields[textFieldIndex] : null;
 
 		public event EventHandler<UIButtonEventArgs> Clicked;
-		public event EventHandler<UIButtonEventArgs> Dismissed;
 
 		public void Show() { lock (visible) { visible.Remove(this); visible.Add(this); shown.Add(this); } }
 
-		/// <summary>Acts as tapping the button: Clicked (event, then delegate), then it leaves the screen and Dismissed follows.</summary>
+		/// <summary>Acts as tapping the button: Clicked (event, then delegate), then it leaves the screen.</summary>
 		public void DismissWithClickedButtonIndex(nint index, bool animated)
 		{
 			Clicked?.Invoke(this, new UIButtonEventArgs(index));
 			Delegate?.Clicked(this, index);
 			lock (visible) visible.Remove(this);
-			Dismissed?.Invoke(this, new UIButtonEventArgs(index));
-			Delegate?.Dismissed(this, index);
 		}
 	}
 
@@ -367,18 +314,6 @@ namespace UIKit
 		public string Prompt { get; set; }
 		public UIBarButtonItem RightBarButtonItem { get; set; }
 		public UIBarButtonItem LeftBarButtonItem { get; set; }
-	}
-
-	/// <summary>Instantiates a view controller by identifier: the UIViewController subclass of that name or [Register] name.</summary>
-	public class UIStoryboard : NSObject
-	{
-		public UIViewController InstantiateViewController(string identifier)
-		{
-			var type = TypeLookup.Find(identifier, typeof(UIViewController)) ?? throw new ArgumentException("No view controller named " + identifier);
-			var vc = (UIViewController)Activator.CreateInstance(type);
-			vc.Storyboard = this;
-			return vc;
-		}
 	}
 
 	public class UIViewController : UIResponder
@@ -415,7 +350,6 @@ namespace UIKit
 
 		public string Title { get; set; }
 		public UITabBarItem TabBarItem { get; set; }
-		public UIStoryboard Storyboard { get; set; }
 		public UIInterfaceOrientation InterfaceOrientation => UIScreen.MainScreen.Bounds.Width > UIScreen.MainScreen.Bounds.Height ? UIInterfaceOrientation.LandscapeRight : UIInterfaceOrientation.Portrait;
 		public UINavigationItem NavigationItem => navigationItem ??= new UINavigationItem();
 
@@ -469,7 +403,6 @@ namespace UIKit
 	{
 		readonly List<UIViewController> stack = new List<UIViewController>();
 		public UINavigationController() { }
-		public UINavigationController(UIViewController rootViewController) { PushViewController(rootViewController, false); }
 		public bool NavigationBarHidden { get; set; }
 		public UIViewController TopViewController { get { lock (stack) return stack.LastOrDefault(); } }
 		public UIViewController[] ViewControllers
@@ -536,7 +469,6 @@ namespace UIKit
 	public class UIApplicationDelegate : UIResponder, IUIApplicationDelegate
 	{
 		public virtual bool FinishedLaunching(UIApplication application, NSDictionary launchOptions) => true;
-		public virtual void OnActivated(UIApplication application) { }
 	}
 
 	public class UIApplication : UIResponder
@@ -585,7 +517,6 @@ namespace UIKit
 				SharedApplication.Delegate = del;
 				del.FinishedLaunching(SharedApplication, null);
 				(del as Xamarin.Forms.Platform.iOS.FormsApplicationDelegate)?.EnsureStarted();
-				del.OnActivated(SharedApplication);
 			});
 			return del;
 		}
