@@ -1,8 +1,8 @@
 // Stand-in for the native CEBX/DRM kit that the core's CebxKitOperateor, DrmOperator, LicenseInfo and
 // XftTransfer call. A book file here is plain text, one page a line, named after its identifier. Book
 // metadata is computed from the file, unpacking writes one file a page, a CFX ticket is read as
-// "key=value" lines. Every licence operation (getting, saving, renewing, returning a licence; expiry)
-// refuses: this kit holds no key.
+// "key=value" lines. Every licence operation (getting or saving a licence, expiry, decrypting a CVX)
+// refuses: this kit holds no key. It has no renew or return; the cloud stand-in refuses those.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,7 +22,7 @@ namespace CebxKit
         public string Language = "";
         public DateTime PublishDate;
         public long FileSize;
-        public string FormatVersion = "1.0";
+        public string FormatVersion = "";
         public int PageCount;
         public DateTime LastWriteTime;
     }

@@ -13,12 +13,10 @@ namespace Plugin.Media.Abstractions
         Task<MediaFile> PickPhotoAsync();
     }
 
-    public class MediaFile : IDisposable
+    public class MediaFile
     {
         public MediaFile(string path) { Path = path; }
         public string Path { get; }
-        public Stream GetStream() => File.OpenRead(Path);
-        public void Dispose() { }
     }
 }
 

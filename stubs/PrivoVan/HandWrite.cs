@@ -12,7 +12,7 @@ using PrivoVan.iOS;
 
 namespace PrivoVan.iOS.HandWrite
 {
-	/// <summary>The note (or drawing) input over the page. The user's acts: type into TextView and Save, draw Strokes
+	/// <summary>The note (or drawing) input over the page. The user's acts: type into TextView and Save, draw (AddStroke)
 	/// and Save, Delete the note being edited, or Cancel. Each ends by taking the view away.</summary>
 	public class HandWriteViewController : UIViewController
 	{
@@ -32,8 +32,6 @@ namespace PrivoVan.iOS.HandWrite
 		public bool IsFullScreenY { get; set; }
 		/// <summary>The note's text field.</summary>
 		public UITextField TextView { get; } = new UITextField();
-		/// <summary>stand-in: the strokes drawn so far.</summary>
-		public CGPoint[][] Strokes => strokes.ToArray();
 
 		public override void LoadView()
 		{
@@ -116,14 +114,9 @@ namespace Widgets
 		readonly List<string> lines = new List<string>();
 		public static HalloDrawView getInstance() => instance;
 
-		/// <summary>stand-in: the queued lines not yet saved (each a property-list text of strokes).</summary>
-		public string[] Lines { get { lock (lines) return lines.ToArray(); } }
-		public nfloat LineWidth { get; set; } = 3;
-		public nfloat LineAlpha { get; set; } = 1;
-
 		/// <summary>Adds a drawing (its strokes as property-list text) to the queue.</summary>
 		public void updateLinesQueueWithCutStatus(string linesText) { if (!string.IsNullOrEmpty(linesText)) lock (lines) lines.Add(linesText); }
-		public void ResetDefaultWidthAlpha() { LineWidth = 3; LineAlpha = 1; }
+		public void ResetDefaultWidthAlpha() { }
 		/// <summary>Appends the queued drawings to the file, one a line, and empties the queue.</summary>
 		public void SaveToFile(NSUrl url)
 		{

@@ -8,8 +8,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
-using System.Threading.Tasks;
 using Foundation;
 using CoreGraphics;
 using UIKit;
@@ -51,9 +49,8 @@ namespace PrivoVan.iOS
 		readonly List<NSMutableDictionary> bookmarks = new List<NSMutableDictionary>();
 		readonly List<Annotation> annotations = new List<Annotation>();
 		NSMutableArray outline;
-		CancellationTokenSource catalogCancel;
 		int selStart = -1, selLength;
-		bool fixedFlow = true, opened, closed, searching;
+		bool fixedFlow = true, opened, closed;
 		UIViewController responder;
 
 		public PrivoVanScene(string bookPath)
@@ -80,7 +77,7 @@ namespace PrivoVan.iOS
 		/// <summary>stand-in: true once the book is loaded, until it is closed.</summary>
 		public bool IsOpen { get { lock (gate) return opened && !closed; } }
 		public string ListenMusic_storage { get; set; }
-		/// <summary>stand-in: the page view (not attached anywhere; SetPrivoVanViewFrame sets its frame).</summary>
+		/// <summary>stand-in: the page view (002 puts it in the reader's view; SetPrivoVanViewFrame sets its frame).</summary>
 		public PrivoVanView View { get; }
 		/// <summary>stand-in: the pages (lines) of the book.</summary>
 		public string[] Pages { get { lock (gate) return (string[])pages.Clone(); } }
@@ -117,15 +114,12 @@ namespace PrivoVan.iOS
 
 		public PrivoVanDocument GetDocument() => new PrivoVanDocument(this);
 
-		/// <summary>Ends the scene: stops search and catalogue, writes the bookmarks, then DidClosedDoc. Once only.</summary>
+		/// <summary>Ends the scene: writes the bookmarks. Once only.</summary>
 		public void CloseBook(int reason)
 		{
-			lock (gate) { if (closed) return; closed = true; searching = false; catalogCancel?.Cancel(); }
+			lock (gate) { if (closed) return; closed = true; }
 			BookMarkFlush();
-			Notify(d => d.DidClosedDoc());
 		}
-		[Export("close")] public void Close() => CloseBook(0);
-		[Export("destroy:")] public static void Destroy(PrivoVanScene doc) => doc?.Close();
 		#endregion
 
 		#region delegate, responder, view
@@ -168,21 +162,15 @@ namespace PrivoVan.iOS
 
 		// The page view's gestures, as the user makes them (the scene is its view's delegate).
 		[Export("singleTap:")] public void SingleTap(CGPoint pt) => Notify(d => d.SingleTap(pt));
-		[Export("doubleTap:")] public void DoubleTap(CGPoint pt) => Notify(d => d.DoubleTap(pt));
 		/// <summary>A horizontal swipe: count &gt; 0 turns forward count pages, count &lt; 0 back.</summary>
 		[Export("touchMovingHorizontal:withPoints:")]
 		public void TouchMovingHorizontal(nint count, NSMutableArray array)
 		{
-			Notify(d => d.TouchMovingHorizontal(count, array));
 			if (count != 0) GotoPage(CurrentPage + (int)count);
 		}
 		#endregion
 
 		#region pages and progress
-		/// <summary>stand-in: turns to the next / previous page; false at either end.</summary>
-		public bool NextPage() => GotoPage(CurrentPage + 1);
-		public bool PreviousPage() => GotoPage(CurrentPage - 1);
-
 		/// <summary>Moves to the page (clamped); on a change clears the selection and calls DidTurnPage.</summary>
 		bool GotoPage(int page)
 		{
@@ -211,8 +199,6 @@ namespace PrivoVan.iOS
 		public NSMutableDictionary GetReadingProgress() => Position(CurrentPage);
 		/// <summary>The same pages in both layouts, so the same as GetReadingProgress.</summary>
 		public NSMutableDictionary GetReadingProgressWithPageMode() => GetReadingProgress();
-		[Export("getCurrentPosition:")]
-		public void GetCurrentPosition(NSMutableDictionary pos) { foreach (var kv in GetReadingProgress()) pos[kv.Key] = kv.Value; }
 
 		/// <summary>Jumps to a share of the book, 0..1: page round(percent * length) - 1.</summary>
 		public void JumpToPercent(float percent) => GotoPage((int)Math.Round(percent * PageCount) - 1);
@@ -242,8 +228,6 @@ namespace PrivoVan.iOS
 				if (failed) Notify(d => d.ChangedStrategy());
 			}
 		}
-		[Export("switchStrategy")] public void SwitchStrategy() => FixedFlow = !FixedFlow;
-		[Export("setDocStrategy:")] public void SetDocStrategy(PrivovanDocStrategy strategy) => FixedFlow = strategy == PrivovanDocStrategy.Fixed;
 		#endregion
 
 		#region bookmarks
@@ -340,10 +324,10 @@ namespace PrivoVan.iOS
 		public NSMutableArray GenerateOutline()
 		{
 			lock (gate) if (outline != null) return outline;
-			return Build(CancellationToken.None) ?? new NSMutableArray();
+			return Build();
 		}
 
-		NSMutableArray Build(CancellationToken cancel)
+		NSMutableArray Build()
 		{
 			var p = Pages;
 			var rows = ChapterDocument ? ChapterStarts() : Enumerable.Range(0, p.Length).ToList();
@@ -351,7 +335,6 @@ namespace PrivoVan.iOS
 			int lastReported = -1;
 			for (int i = 0; i < rows.Count; i++)
 			{
-				if (cancel.IsCancellationRequested) return null;
 				var e = Position(rows[i]);
 				e["title"] = new NSString(Title(p[rows[i]], rows[i]));
 				result.Add(e);
@@ -363,16 +346,8 @@ namespace PrivoVan.iOS
 			return result;
 		}
 
-		/// <summary>Builds the catalogue on a worker thread: ProcessingCatalog(0-100) as it goes, then CompletedCatalog.</summary>
-		[Export("startGenerateCatalog")]
-		public void StartGenerateCatalog()
-		{
-			CancellationTokenSource cts;
-			lock (gate) { catalogCancel?.Cancel(); catalogCancel = cts = new CancellationTokenSource(); }
-			Task.Run(() => Build(cts.Token));
-		}
-		[Export("cancelGenerateCatalog")] public void CancelGenerateCatalog() { lock (gate) catalogCancel?.Cancel(); }
-		[Export("deleteCatalog")] public void DeleteCatalog() { lock (gate) { catalogCancel?.Cancel(); outline = null; } }
+		[Export("cancelGenerateCatalog")] public void CancelGenerateCatalog() { }
+		[Export("deleteCatalog")] public void DeleteCatalog() { lock (gate) { outline = null; } }
 		public void ClearOutline() => DeleteCatalog();
 
 		/// <summary>The catalogue row holding the current page.</summary>
@@ -394,7 +369,6 @@ namespace PrivoVan.iOS
 			}
 		}
 		public void SelectAll() { lock (gate) if (current >= 0) { selStart = 0; selLength = pages[current].Length; } }
-		public void ClearSelection() { lock (gate) { selStart = -1; selLength = 0; } }
 		/// <summary>The selected text of the current page, "" when nothing is selected.</summary>
 		public string SelectedText { get { lock (gate) return selStart < 0 ? "" : pages[current].Substring(selStart, selLength); } }
 
@@ -423,8 +397,6 @@ namespace PrivoVan.iOS
 			return a;
 		}
 		public CFAnnotationType GetAnnotationUpdateType(Annotation annotation) => annotation?.Type ?? CFAnnotationType.Note;
-		[Export("getAnnotationfromPage:toArray:")]
-		public void GetAnnotationfromPage(nint pageNumber, NSMutableArray array) { lock (gate) foreach (var x in annotations.Where(x => x.Page == pageNumber)) array.Add(x); }
 
 		/// <summary>Hands a finished annotation to the delegate's "saveAnnData:" export (keys Type: 0 note, 2 drawing,
 		/// 1 delete; Content, Title, CurrentPage, page, HtmlNumber, mPoints). Used by HandWriteViewController.</summary>
@@ -446,7 +418,7 @@ namespace PrivoVan.iOS
 		[Export("copyTextMenuItem:")]
 		public void CopyTextMenuItem(NSObject sender)
 		{
-			if (CopyEnabled && SelectedText.Length > 0) UIPasteboard.General.String = SelectedText;
+			if (SelectedText.Length > 0) UIPasteboard.General.String = SelectedText;
 			CallResponder("copyTextMenuItem:", sender);
 		}
 		[Export("selectAllTextItem:")] public void SelectAllTextItem(NSObject sender) { if (!CallResponder("selectAllTextItem:", sender)) SelectAll(); }
@@ -457,22 +429,17 @@ namespace PrivoVan.iOS
 		[Export("crosslineMenuItem:")] public void CrosslineMenuItem(NSObject sender) { if (!CallResponder("crosslineMenuItem:", sender)) CreateAnnotation(CFAnnotationType.Delete); }
 		[Export("annMenuItem:")] public void AnnMenuItem(NSObject sender) => CallResponder("annMenuItem:", sender);
 		[Export("backMainMenuItem:")] public void BackMainMenuItem(NSObject sender) { if (!CallResponder("backMainMenuItem:", sender)) BookMarkFlush(); }
-		public bool CopyEnabled { get; private set; } = true;
-		[Export("setCopyEnabled:")] public void SetCopyEnabled(bool enabled) => CopyEnabled = enabled;
 		#endregion
 
 		#region search
 		NSMutableArray results = new NSMutableArray();
-		/// <summary>stand-in: the keyword BeginSearch looks for (set by the search view, or by SearchingFor's "keyword").</summary>
+		/// <summary>stand-in: the keyword BeginSearch looks for (set by the search view).</summary>
 		public string SearchKeyword { get; set; } = "";
 		/// <summary>The hits of the last search: a position dictionary plus "keyword", "offset" (in the page) and "text" (the words around it).</summary>
 		public NSMutableArray ResultArray { get { lock (gate) return results; } }
-		/// <summary>stand-in: the hit last gone to, the hits on the current page after UpdateSearch, the hit MarkResult marked.</summary>
+		/// <summary>stand-in: the hit last gone to, the hit MarkResult marked.</summary>
 		public NSMutableDictionary CurrentSearchResult { get; private set; }
-		public NSMutableDictionary[] PageSearchMarks { get; private set; } = new NSMutableDictionary[0];
 		public NSMutableDictionary MarkedResult { get; private set; }
-		public bool IsSearching { get { lock (gate) return searching; } }
-		public bool IsLand { get; private set; }
 
 		/// <summary>Finds every (case-insensitive) match of SearchKeyword into a new ResultArray.</summary>
 		public void BeginSearch()
@@ -481,7 +448,6 @@ namespace PrivoVan.iOS
 			var found = new NSMutableArray();
 			lock (gate)
 			{
-				searching = true;
 				for (int p = 0; key.Length > 0 && p < pages.Length; p++)
 					for (int i = pages[p].IndexOf(key, StringComparison.OrdinalIgnoreCase); i >= 0; i = pages[p].IndexOf(key, i + key.Length, StringComparison.OrdinalIgnoreCase))
 					{
@@ -493,7 +459,7 @@ namespace PrivoVan.iOS
 						found.Add(hit);
 					}
 				results = found;
-				CurrentSearchResult = null; MarkedResult = null; PageSearchMarks = new NSMutableDictionary[0];
+				CurrentSearchResult = null; MarkedResult = null;
 			}
 		}
 		/// <summary>Goes on finding matches after BeginSearch's first batch; BeginSearch finds them all, so none are left.</summary>
@@ -506,17 +472,8 @@ namespace PrivoVan.iOS
 			GotoPosition(pos);
 			if (highlight) MarkResult();
 		}
-		[Export("searchingFor:")]
-		public void SearchingFor(NSMutableDictionary pos)
-		{
-			if (pos?["keyword"] != null) SearchKeyword = pos["keyword"].ToString();
-			GotoSearchPosition(pos, true);
-		}
-		/// <summary>Marks the hits of the current page.</summary>
-		public void UpdateSearch()
-		{
-			lock (gate) PageSearchMarks = results.OfType<NSMutableDictionary>().Where(h => Number(h, "page") == current).ToArray();
-		}
+		/// <summary>Marks the hits of the current page (no page is drawn here, so nothing to mark).</summary>
+		public void UpdateSearch() { }
 		/// <summary>Marks the current hit and selects its text (so copy takes it).</summary>
 		public void MarkResult()
 		{
@@ -524,14 +481,13 @@ namespace PrivoVan.iOS
 			MarkedResult = hit;
 			if (hit != null && Number(hit, "page") == CurrentPage) SelectText(Number(hit, "offset") ?? 0, hit["keyword"]?.ToString().Length ?? 0);
 		}
-		public void StopSearch() { lock (gate) searching = false; }
-		[Export("stopSearching")] public void StopSearching() => StopSearch();
-		public void SetIsLand(bool isLand) => IsLand = isLand;
+		public void StopSearch() { }
+		public void SetIsLand(bool isLand) { }
 		/// <summary>The search view's cancel button: stops and takes the marks away.</summary>
 		public void ClickCancelSearhingbutton()
 		{
 			StopSearch();
-			lock (gate) { MarkedResult = null; CurrentSearchResult = null; PageSearchMarks = new NSMutableDictionary[0]; }
+			lock (gate) { MarkedResult = null; CurrentSearchResult = null; }
 		}
 		#endregion
 	}

@@ -1,4 +1,4 @@
-// Stands in for the PrivoVan engine binding's small types: the enums and structs (001's missing StructsAndEnums),
+// Stands in for the PrivoVan engine binding's small types: the enums (001's missing StructsAndEnums),
 // the IPrivoVanSceneDelegate protocol interface, the PrivoVanSceneDelegate model class (virtual members),
 // Annotation, DataUtil, PrivoVanCropsInfo and PrivoVanView. Plain values, written from 001's definitions and 002's calls.
 using System;
@@ -26,10 +26,6 @@ namespace PrivoVan.iOS
 	/// <summary>Page crop margins given to SetCropsInfo.</summary>
 	public class PrivoVanCropsInfo : NSObject
 	{
-		public nfloat Left { get; set; }
-		public nfloat Top { get; set; }
-		public nfloat Right { get; set; }
-		public nfloat Bottom { get; set; }
 	}
 
 	/// <summary>The protocol interface the binding generator makes from [Protocol] PrivoVanSceneDelegate (no required members).</summary>
@@ -40,16 +36,11 @@ namespace PrivoVan.iOS
 	{
 		[Export("didTurnPage")] public virtual void DidTurnPage() { }
 		[Export("singleTap:")] public virtual void SingleTap(CGPoint pt) { }
-		[Export("doubleTap:")] public virtual void DoubleTap(CGPoint pt) { }
-		[Export("didSelectedAnnotationViewController")] public virtual void DidSelectedAnnotationViewController() { }
 		[Export("popAnnotationViewController")] public virtual void PopAnnotationViewController() { }
 		[Export("didAnnotated:")] public virtual void DidAnnotated(nint type) { }
-		[Export("touchMovingHorizontal:withPoints:")] public virtual void TouchMovingHorizontal(nint count, NSMutableArray array) { }
-		[Export("toucHMovingVertical:withPoints:")] public virtual void ToucHMovingVertical(nint count, NSMutableArray array) { }
 		[Export("changedStrategy")] public virtual void ChangedStrategy() { }
 		[Export("processingCatalog:")] public virtual void ProcessingCatalog(nfloat percent) { }
 		[Export("completedCatalog")] public virtual void CompletedCatalog() { }
-		[Export("didClosedDoc")] public virtual void DidClosedDoc() { }
 	}
 
 	/// <summary>One annotation made by the scene on a selection (kept in the scene's annotation list).</summary>

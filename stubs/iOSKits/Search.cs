@@ -75,16 +75,14 @@ namespace Search.iOS
 		public List<NSMutableDictionary> KeyWordMatchedPositions { get; } = new List<NSMutableDictionary>();
 	}
 
-	/// <summary>The bar over the page while a hit is shown; SelectedIndex is the hit (-1: none).</summary>
+	/// <summary>The bar over the page while a hit is shown; SetSelectedIndex selects the hit (-1: none).</summary>
 	public class SearchOverlayViewController : UIViewController
 	{
-		public int SelectedIndex { get; private set; } = -1;
-		public void SetSelectedIndex(int index) => SelectedIndex = index;
+		public void SetSelectedIndex(int index) { }
 	}
 
-	/// <summary>The search screen. The user's acts: Search(keyword), SelectResult(i) in the list, ShowResult(i) with the
-	/// overlay's arrows, CancelSearching(), BackToRead(), Close(), Rotate(o). Each runs on the main thread and tells the
-	/// delegate (Delegate, else the session's) as the kit does.</summary>
+	/// <summary>The search screen. The user's acts: Search(keyword), SelectResult(i) in the list, BackToRead(), Close().
+	/// Each runs on the main thread and tells the session's delegate as the kit does.</summary>
 	public class SearchViewController : UIViewController
 	{
 		sealed class Rows : UITableViewDataSource
@@ -106,7 +104,6 @@ namespace Search.iOS
 		}
 		public const float RowHeight = 44;
 		public SearchText SearchText { get; set; }
-		public SearchTextDelegate Delegate { get; set; }
 		public SearchResultArray SearchResultArray { get; set; } = new SearchResultArray();
 		public UITableView Table { get; }
 		public SearchOverlayViewController SearchOverlayViewcontroller { get; } = new SearchOverlayViewController();
@@ -115,7 +112,7 @@ namespace Search.iOS
 		public void HiddenNotificationView() => NotificationView.Hidden = true;
 
 		SearchText Session => SearchText;
-		SearchTextDelegate Listener => Delegate ?? Session?.Delegate;
+		SearchTextDelegate Listener => Session?.Delegate;
 
 		public override void LoadView()
 		{
@@ -125,7 +122,7 @@ namespace Search.iOS
 		}
 
 		/// <summary>Searches the session's scene for the keyword: WillSearch, BeginSearch (the reader fills
-		/// SearchResultArray from the scene; with no delegate this screen does), SearchDoneWithHeight, SearchloopDone.</summary>
+		/// SearchResultArray from the scene), SearchDoneWithHeight, SearchloopDone.</summary>
 		public void Search(string keyword)
 		{
 			InvokeOnMainThread(() =>
@@ -136,7 +133,6 @@ namespace Search.iOS
 				if (scene != null) scene.SearchKeyword = keyword ?? "";
 				var listener = Listener;
 				if (listener != null) { listener.WillSearch(); listener.BeginSearch(); }
-				else if (scene != null) { scene.BeginSearch(); SearchResultArray = scene.ResultArray; scene.StopSearch(); }
 				Table.ReloadData();
 				var hits = SearchResultArray ?? new SearchResultArray();
 				foreach (var o in hits.Items) if (o is NSMutableDictionary d) SearchHelper.Instance.KeyWordMatchedPositions.Add(d);
@@ -153,17 +149,8 @@ namespace Search.iOS
 			SearchOverlayViewcontroller.SetSelectedIndex(index);
 			Listener?.DidSelectResult(SearchResultArray[index]);
 		});
-		/// <summary>The user steps to result i with the overlay's arrows.</summary>
-		public void ShowResult(int index) => InvokeOnMainThread(() =>
-		{
-			if (index < 0 || index >= (int)SearchResultArray.Count) return;
-			SearchOverlayViewcontroller.SetSelectedIndex(index);
-			Listener?.SearchingFor(SearchResultArray[index]);
-		});
-		public void CancelSearching() => InvokeOnMainThread(() => Listener?.ClickCancelSearhingbutton());
 		public void BackToRead() => InvokeOnMainThread(() => Listener?.BackToRead());
 		/// <summary>The user closes the search screen.</summary>
 		public void Close() => InvokeOnMainThread(() => Listener?.StopSearch());
-		public void Rotate(UIInterfaceOrientation orientation) => InvokeOnMainThread(() => Listener?.RotateSearching(orientation));
 	}
 }

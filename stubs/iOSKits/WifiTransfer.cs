@@ -23,8 +23,7 @@ namespace WifiTransfer.iOS
     /// <summary>The app side chosen by <see cref="WifiTransfer.AutoSelectAPPSide"/>.</summary>
     public sealed class WifiTransferAppSide
     {
-        public WifiTransferAppSide(string appName) { AppName = appName; }
-        public string AppName { get; }
+        public WifiTransferAppSide(string appName) { }
     }
 
     public class WifiTransfer

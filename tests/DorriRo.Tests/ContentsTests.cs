@@ -67,7 +67,7 @@ namespace DorriRo.Tests
         {
             var rvc = Open(AppHost.WriteBook("marks.txt", "one", "two", "three", "four", "five"));
             var scene = rvc.Scene;
-            Main(() => { scene.NextPage(); scene.NextPage(); });
+            Main(() => scene.TouchMovingHorizontal(2, null));
 
             // The first bookmark: the guide, then the title prompt.
             Tap(rvc.View.ViewWithTag(7908));
@@ -76,14 +76,14 @@ namespace DorriRo.Tests
             Answer("Whale");
             Assert.Equal(new[] { "Whale" }, Titles(scene));
 
-            Main(() => { scene.PreviousPage(); scene.PreviousPage(); });
+            Main(() => scene.TouchMovingHorizontal(-2, null));
             var bookmarks = OpenContents(rvc).bookmarkViewController;
             Assert.Equal(new[] { "Whale" }, Rows(bookmarks.tableView));
             Select(bookmarks.tableView, 0);
             Assert.Equal((2, null), (scene.CurrentPage, rvc.PresentedViewController));
 
             // A later one: the prompt at once; the list already made hears the refresh.
-            Main(() => { scene.PreviousPage(); scene.PreviousPage(); });
+            Main(() => scene.TouchMovingHorizontal(-2, null));
             Tap(rvc.View.ViewWithTag(7908));
             Assert.Equal(LocaleManager.Instance["reading_bookmark_add_tip"], UIAlertView.Visible.Message);
             Answer("Start");

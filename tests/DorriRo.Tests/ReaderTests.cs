@@ -258,7 +258,7 @@ namespace DorriRo.Tests
             string copy = Path.Combine(AppHost.Home, "Documents/reader-report.cebx");
             await AppHost.Database.InsertInformation(new Database.Models.FileInfo { IDentifier = "reader-report-copy", FilePath = copy });
             rvc = Open(Book("downloads/reporttext/reader-report.cebx", 2));
-            rvc.Scene.NextPage();
+            rvc.Scene.TouchMovingHorizontal(1, null);
             Close(rvc);
             foreach (string folder in new[] { "downloads/reporttext/", "Documents/" })
             {
