@@ -296,16 +296,14 @@ namespace Foundation
 		volatile bool valid = true;
 		NSTimer() { }
 
-		/// <summary>Runs the action on the main thread after the delay (and again each interval when repeating).</summary>
-		public static NSTimer CreateScheduledTimer(double seconds, bool repeats, Action<NSTimer> action)
+		/// <summary>Runs the action once on the main thread after the delay.</summary>
+		public static NSTimer CreateScheduledTimer(TimeSpan when, Action<NSTimer> action)
 		{
 			var t = new NSTimer();
-			var due = TimeSpan.FromSeconds(Math.Max(0, seconds));
-			t.timer = new Timer(_ => MainThread.Post(() => { if (!t.valid) return; if (!repeats) t.Invalidate(); action(t); }),
-				null, due, repeats ? due : Timeout.InfiniteTimeSpan);
+			t.timer = new Timer(_ => MainThread.Post(() => { if (!t.valid) return; t.Invalidate(); action(t); }),
+				null, when < TimeSpan.Zero ? TimeSpan.Zero : when, Timeout.InfiniteTimeSpan);
 			return t;
 		}
-		public static NSTimer CreateScheduledTimer(TimeSpan when, Action<NSTimer> action) => CreateScheduledTimer(when.TotalSeconds, false, action);
 		public void Invalidate() { valid = false; timer?.Dispose(); }
 	}
 

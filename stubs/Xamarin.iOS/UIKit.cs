@@ -266,10 +266,7 @@ namespace UIKit
 		public string Title { get; set; }
 		public string Message { get; set; }
 		public UIAlertViewDelegate Delegate { get; set; }
-		public nint ButtonCount => buttons.Count;
-		public string ButtonTitle(nint index) => index >= 0 && index < buttons.Count ? buttons[(int)index] : null;
 		public nint AddButton(string title) { buttons.Add(title); return buttons.Count - 1; }
-		public bool IsShowing { get { lock (visible) return visible.Contains(this); } }
 
 		public UIAlertViewStyle AlertViewStyle
 		{
@@ -313,7 +310,6 @@ namespace UIKit
 		public string Title { get; set; }
 		public string Prompt { get; set; }
 		public UIBarButtonItem RightBarButtonItem { get; set; }
-		public UIBarButtonItem LeftBarButtonItem { get; set; }
 	}
 
 	public class UIViewController : UIResponder
@@ -344,7 +340,6 @@ namespace UIKit
 		public virtual void ViewWillAppear(bool animated) { }
 		public virtual void ViewDidAppear(bool animated) { }
 		public virtual void ViewWillDisappear(bool animated) { }
-		public virtual void ViewDidDisappear(bool animated) { }
 		public virtual void ViewDidUnload() { }
 		public virtual void DidReceiveMemoryWarning() { }
 
