@@ -127,7 +127,7 @@ namespace PrivoVan.iOS
 		void TouchMovingHorizontal (nint count, NSMutableArray array);
 		
 		// -(void)touchMovingVertical:(int)count withPoints:(NSMutableArray *)array;
-		[Export ("toucHMovingVertical:withPoints:")]
+		[Export ("touchMovingVertical:withPoints:")]
 		void ToucHMovingVertical (nint count, NSMutableArray array);
 		
 		// -(void)highlightPosition:(NSMutableDictionary*)pos;

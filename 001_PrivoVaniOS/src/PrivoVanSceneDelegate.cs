@@ -44,7 +44,7 @@ namespace PrivoVan.iOS
 		void TouchMovingHorizontal (nint count, NSMutableArray array);
 		
 		// -(void)touchMovingVertical:(int)count withPoints:(NSMutableArray *)array;
-		[Export ("toucHMovingVertical:withPoints:")]
+		[Export ("touchMovingVertical:withPoints:")]
 		void ToucHMovingVertical (nint count, NSMutableArray array);
 		
 		// -(void)changedStrategy;

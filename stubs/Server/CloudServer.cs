@@ -79,7 +79,7 @@ public sealed class CloudServer : IDisposable
             {
                 using var ms = new MemoryStream();
                 req.InputStream.CopyTo(ms);
-                lock (uploads) uploads.Add(new Upload(req.HttpMethod, path, DecodeBody(ms.ToArray())));
+                lock (uploads) uploads.Add(new Upload(req.HttpMethod, path, DecodeBody(ms.ToArray(), req.Headers["Content-Encoding"])));
                 Reply(res, 200, req.HttpMethod == "POST" ? "{\"status\":\"OK\"}" : "OK",
                     req.HttpMethod == "POST" ? "application/json" : "text/plain");
             }
@@ -116,10 +116,10 @@ public sealed class CloudServer : IDisposable
         }
     }
 
-    /// <summary>Gunzips a body that starts with the gzip magic bytes 1F 8B; otherwise reads it as UTF-8.</summary>
-    private static string DecodeBody(byte[] body)
+    /// <summary>Gunzips a body sent with Content-Encoding gzip; otherwise reads it as UTF-8.</summary>
+    private static string DecodeBody(byte[] body, string contentEncoding)
     {
-        if (body.Length >= 2 && body[0] == 0x1F && body[1] == 0x8B)
+        if (contentEncoding == "gzip")
         {
             using var gz = new GZipStream(new MemoryStream(body), CompressionMode.Decompress);
             using var reader = new StreamReader(gz, Encoding.UTF8);

@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Text;
 using System.Threading;
+using System.Xml.Linq;
 using ObjCRuntime;
 
 namespace Foundation
@@ -309,48 +310,22 @@ namespace Foundation
 
 	public static class NSPropertyListSerialization
 	{
-		/// <summary>Writes dictionaries, arrays, strings and numbers as property-list text (OpenStep style for every format).</summary>
+		/// <summary>Writes dictionaries, arrays, strings and numbers as an XML property list. As on iOS, the OpenStep
+		/// format can be read but not written: it gives null and an error (the binary format is not stood in).</summary>
 		public static NSData DataFromPropertyList(NSObject plist, NSPropertyListFormat format, out NSError error)
 		{
 			error = null;
 			if (plist == null) { error = new NSError("Property list is nil"); return null; }
-			return NSData.FromString(PropertyList.OpenStep(plist));
-		}
-	}
-
-	internal static class PropertyList
-	{
-		public static string OpenStep(NSObject o)
-		{
-			var sb = new StringBuilder();
-			Write(sb, o);
-			return sb.ToString();
+			if (format != NSPropertyListFormat.Xml) { error = new NSError("Property list format " + format + " is not supported for writing"); return null; }
+			return NSData.FromString("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n" + new XElement("plist", new XAttribute("version", "1.0"), Xml(plist)));
 		}
 
-		static void Write(StringBuilder sb, NSObject o)
+		static XElement Xml(NSObject o) => o switch
 		{
-			switch (o)
-			{
-				case null: sb.Append("\"\""); break;
-				case NSDictionary d:
-					sb.Append('{');
-					foreach (var kv in d) { Write(sb, kv.Key); sb.Append(" = "); Write(sb, kv.Value); sb.Append("; "); }
-					sb.Append('}');
-					break;
-				case NSArray a:
-					sb.Append('(');
-					bool first = true;
-					foreach (var item in a) { if (!first) sb.Append(", "); first = false; Write(sb, item); }
-					sb.Append(')');
-					break;
-				default:
-					var s = o.ToString();
-					if (s.Length > 0 && s.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.' || c == '-' || c == '/' || c == '$' || c == ':'))
-						sb.Append(s);
-					else
-						sb.Append('"').Append(s.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n")).Append('"');
-					break;
-			}
-		}
+			NSDictionary d => new XElement("dict", d.SelectMany(kv => new[] { new XElement("key", kv.Key.ToString()), Xml(kv.Value) })),
+			NSArray a => new XElement("array", a.Select(Xml)),
+			NSNumber n => new XElement(n.ToString().Contains('.') ? "real" : "integer", n.ToString()),
+			_ => new XElement("string", o?.ToString() ?? ""),
+		};
 	}
 }

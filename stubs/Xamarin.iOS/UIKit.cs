@@ -198,6 +198,12 @@ namespace UIKit
 		public virtual void AccessoryButtonTapped(UITableView tableView, NSIndexPath indexPath) { }
 	}
 
+	/// <summary>What Xamarin.iOS throws when a UIKit member is called off the main thread.</summary>
+	public class UIKitThreadAccessException : Exception
+	{
+		public UIKitThreadAccessException() : base("UIKit Consistency error: you are calling a UIKit method that can only be invoked from the UI thread.") { }
+	}
+
 	/// <summary>A table that asks its data source for sections and cells.</summary>
 	public class UITableView : UIView
 	{
@@ -212,9 +218,10 @@ namespace UIKit
 
 		public nint NumberOfSections() => DataSource != null ? DataSource.NumberOfSections(this) : 1;
 
-		/// <summary>Forgets the cells.</summary>
+		/// <summary>Forgets the cells; like UIKit under Xamarin.iOS, only on the main thread.</summary>
 		public void ReloadData()
 		{
+			if (!MainThread.IsMain) throw new UIKitThreadAccessException();
 			lock (cells) cells.Clear();
 		}
 

@@ -14,7 +14,12 @@ namespace DorriRo.Tests
 
             FileInfo file = await db.SelectFileByIDentifier("cat-1");
             Assert.Equal("Catalogue", (await db.SelectFileByFilePath("/x/cat-1.cebx")).Title);
-            AppHost.Until(() => db.SelectFileHistoryInfoItemByFileID(file.FileID).Result != null);
+            Assert.NotNull(await db.SelectFileHistoryInfoItemByFileID(file.FileID));
+
+            // A list is inserted in order: a repeated identifier is skipped, and each row has its history on return.
+            await db.InsertAllFileInfo(new[] { new FileInfo { IDentifier = "cat-all" }, new FileInfo { IDentifier = "cat-all" } });
+            FileInfo listed = Assert.Single(await db.SelectAllFileInfo(), f => f.IDentifier == "cat-all");
+            Assert.NotNull(await db.SelectFileHistoryInfoItemByFileID(listed.FileID));
 
             // The history is one row per file: a new position replaces it.
             await db.InsertNewFileHistoryInfo(file.FileID, DateTime.Now.ToLongTimeString(), 1, 2, 7, 1, 1, 0.5f, ReadingMode.ReflowMode);

@@ -132,6 +132,7 @@ namespace DorriRo.Tests
             var rvc = Open(AppHost.WriteBook("outline.txt", "one", "two", "three", "four", "five"));
             var contents = OpenContents(rvc);
             Assert.Equal(new nint[] { 20001, 20002, 20003 }, contents.tabBarController.ChildViewControllers.Select(c => c.TabBarItem.Tag));
+            Assert.Equal(new[] { "目录", "书签", "批注" }, contents.tabBarController.ChildViewControllers.Select(c => c.TabBarItem.Title));
             Assert.Equal(NavTypeViewController.NavTypeCatalog, (int)contents.tabBarController.SelectedViewController.TabBarItem.Tag);
             var catalog = contents.catalogViewController;
             Assert.Equal(new[] { "one", "two", "three", "four", "five" }, Rows(catalog.tableView));
@@ -153,6 +154,16 @@ namespace DorriRo.Tests
 
             Select(catalog.tableView, 3);
             Assert.Equal((3, null), (rvc.Scene.CurrentPage, rvc.PresentedViewController));
+            Close(rvc);
+
+            // The engine reports a generation at 50%: the progress overlay shows, then goes once the outline is loaded.
+            rvc = Open(AppHost.WriteBook("outline-half.txt", "one", "two"));
+            catalog = OpenContents(rvc).catalogViewController;
+            Tap(catalog.View.ViewWithTag(2222));
+            Main(() => rvc.Scene.Delegate.ProcessingCatalog(50));
+            Assert.Equal((GenerateOutline.COMPLETE, 2), (catalog.currentGenerateOutlineStatus, Rows(catalog.tableView).Length));
+            Assert.Empty(catalog.View.Subviews.OfType<MBProgressHUDXamarin.MBProgressHUD>());
+            Tap(catalog.View.ViewWithTag(3131));
             Close(rvc);
         }
 
@@ -234,7 +245,7 @@ namespace DorriRo.Tests
             var draw = HandWriting(rvc, s => s.DrawMenuItem(null));
             draw.AddStroke(new CGPoint(1, 2), new CGPoint(3, 4));
             Main(() => draw.Save());
-            Assert.Contains("{1, 2}", File.ReadAllText(drawings));
+            Assert.Contains("<string>{1, 2}</string>", File.ReadAllText(drawings));
             Assert.Single(DatabaseHandler.SelectNotes(scene.BookInfo.BookPath));
             Close(rvc);
         }

@@ -249,10 +249,14 @@ namespace DorriRo.Tests
 
             rvc = Open(Book("TrialDrive/reader-trial.cebx", 3));
             var contents = OpenedContents(rvc);
+            var table = contents.catalogViewController.tableView;
+            PageHost.RunOnMainThread(rvc.GenerateOutline);
+            Assert.NotNull(table.CellAt(NSIndexPath.FromRowSection(0, 0)));
             string trial = rvc.Scene.BookInfo.BookPath;
             Close(rvc);
             Assert.Contains(Skydrive2.SkydriveLog.Entries, e => e.BookPath == trial && e.Action == 1 && e.Extra == "");
-            Assert.Equal(GenerateOutline.NONE, contents.catalogViewController.currentGenerateOutlineStatus);
+            // The cleared outline's table was reloaded (on the main thread), so it shows no row.
+            Assert.Equal((GenerateOutline.NONE, null), (contents.catalogViewController.currentGenerateOutlineStatus, table.CellAt(NSIndexPath.FromRowSection(0, 0))));
 
             // The report body's copy under Documents is the same book, kept as its own row.
             string copy = Path.Combine(AppHost.Home, "Documents/reader-report.cebx");

@@ -81,7 +81,7 @@ namespace DorriRo.Tests
             PlatformOperation.bookFullPath = data.fileFullPath;
             int posted = AppHost.Server.Uploads.Count;
             new BehaviorUpload().PostJsonOverSize(json, 0.0);
-            AppHost.Until(() => AppHost.Server.Uploads.Count > posted);
+            AppHost.Until(() => AppHost.Server.Uploads.Skip(posted).Any(u => u.Body == written));
             string archive = Path.Combine(DependencyService.Get<IFileIO>().CreateDirectoryIfNotExists("BehaviorStatistics"), "behaviour.cebx.gz.part");
             using var gzip = new System.IO.Compression.GZipStream(File.OpenRead(archive), System.IO.Compression.CompressionMode.Decompress);
             Assert.Equal(written, new StreamReader(gzip).ReadToEnd());

@@ -4,6 +4,7 @@ using Foundation;
 using UIKit;
 using PrivoVan.iOS;
 using DorriRo.iOS.Constants;
+using DorriRo.Localization;
 
 namespace DorriRo.iOS.BookViewer
 {	
@@ -111,7 +112,7 @@ namespace DorriRo.iOS.BookViewer
 			if (catalogViewController == null) {
 				catalogViewController = new ReadingCatalogViewController ();
 				catalogViewController.TabBarItem = new UITabBarItem(
-					"Localized_ReadingContent_Catalog_Title".ToString(),
+					LocaleManager.Instance["Localized_ReadingContent_Catalog_Title"],
 					DorriRo.UIHelper.ImageFactory.Instance.GetImage("content/outline"), 
 					CATALOG_TAG);
 				UINavigationController catalogNavigationController = new UINavigationController { NavigationBarHidden = true, TabBarItem = catalogViewController.TabBarItem };
@@ -122,7 +123,7 @@ namespace DorriRo.iOS.BookViewer
 			if (bookmarkViewController == null) {
 				bookmarkViewController = new ReadingBookmarkViewController ();
 				bookmarkViewController.TabBarItem = new UITabBarItem (
-					"Localized_ReadingContent_Bookmarks_Title".ToString (),
+					LocaleManager.Instance["Localized_ReadingContent_Bookmarks_Title"],
 					DorriRo.UIHelper.ImageFactory.Instance.GetImage ("content/bookmark"),
 					BOOKMARK_TAG);
 				UINavigationController bookmarkNavigationController = new UINavigationController { NavigationBarHidden = true, TabBarItem = bookmarkViewController.TabBarItem };
@@ -133,7 +134,7 @@ namespace DorriRo.iOS.BookViewer
 			if (annViewController == null) {
 				annViewController = new UINavigationController ();
 				annViewController.TabBarItem = new UITabBarItem (
-					"Localized_ReadingContent_Annot_Title".ToString (),
+					LocaleManager.Instance["Localized_ReadingContent_Annot_Title"],
 					DorriRo.UIHelper.ImageFactory.Instance.GetImage ("content/annotation"),
 					ANN_TAG);
 				annViewController.NavigationBarHidden = true;
@@ -150,19 +151,19 @@ namespace DorriRo.iOS.BookViewer
 		[Export ("ShowAnnView:")]
 		private void ShowAnnView(UIButton sender)
 		{
-			Dismiss ();
+			tabBarController.SelectedIndex = 2;
 		}
 
 		[Export ("ShowBookmarkView:")]
 		private void ShowBookmarkView(UIButton sender)
 		{
-			Dismiss ();
+			tabBarController.SelectedIndex = 1;
 		}
 
 		[Export ("ShowCatalogView:")]
 		private void ShowCatalogView(UIButton sender)
 		{
-			Dismiss ();
+			tabBarController.SelectedIndex = 0;
 		}
 
 		public void Back()

@@ -196,6 +196,7 @@ namespace DorriRo.iOS.BookViewer
                 this.outlinesArray = catalogDelegate.GenerateOutline();
                 this.tableView.ReloadData();
                 this.ScrolltoRow();
+                hud.RemoveFromSuperview();
             }
 
             // 100% marks the outline as complete and clears the prompt.

@@ -555,8 +555,8 @@ namespace DorriRo.iOS.BookViewer
                 (View.ViewWithTag(7916) as UILabel).Hidden = true;
             }
 
-            // For small pages, three labels show value-1, value and value+1, offset 20 points per
-            // page. Value 3 puts them at x=48.
+            // For small pages, three labels show value-1, value and value+1 side by side, 20 points
+            // apart, moving 20 points per page. Value 3 puts the middle one at x=48.
             if (1 <= value && value <= 5)
             {
                 (View.ViewWithTag(7904) as UILabel).Hidden = true;
@@ -564,9 +564,9 @@ namespace DorriRo.iOS.BookViewer
                 (View.ViewWithTag(7914) as UILabel).Hidden = false;
                 (View.ViewWithTag(7915) as UILabel).Hidden = false;
                 (View.ViewWithTag(7916) as UILabel).Hidden = false;
-                (View.ViewWithTag(7914) as UILabel).Frame = new CGRect(new nfloat((value - 1) * 20 + 8), 35, 20, 20);
+                (View.ViewWithTag(7914) as UILabel).Frame = new CGRect(new nfloat((value - 2) * 20 + 8), 35, 20, 20);
                 (View.ViewWithTag(7915) as UILabel).Frame = new CGRect(new nfloat((value - 1) * 20 + 8), 35, 20, 20);
-                (View.ViewWithTag(7916) as UILabel).Frame = new CGRect(new nfloat((value - 1) * 20 + 8), 35, 20, 20);
+                (View.ViewWithTag(7916) as UILabel).Frame = new CGRect(new nfloat(value * 20 + 8), 35, 20, 20);
                 (View.ViewWithTag(7914) as UILabel).Text = (value - 1).ToString();
                 (View.ViewWithTag(7915) as UILabel).Text = value.ToString();
                 (View.ViewWithTag(7916) as UILabel).Text = (value + 1).ToString();
@@ -953,7 +953,8 @@ namespace DorriRo.iOS.BookViewer
                 this.Scene.ClearOutline();
                 this.readingContentsViewController.catalogViewController.outlinesArray = new NSMutableArray();
                 this.readingContentsViewController.catalogViewController.currentGenerateOutlineStatus = BookViewer.GenerateOutline.NONE;
-                this.readingContentsViewController.catalogViewController.tableView.ReloadData();
+                // The close calls this on a worker thread, so the table reloads on the main thread.
+                this.InvokeOnMainThread(delegate { this.readingContentsViewController.catalogViewController.tableView.ReloadData(); });
             }
         }
 
@@ -1122,9 +1123,9 @@ namespace DorriRo.iOS.BookViewer
                 {
                     var tt = dict.ObjectForKey(new NSString("mPoints"));
 
-                    // The point array is serialized to an OpenStep property list string for the
-                    // draw view.
-                    string tthhr = new Foundation.NSString(NSPropertyListSerialization.DataFromPropertyList(tt as NSMutableArray, NSPropertyListFormat.OpenStep, out NSError arg), NSStringEncoding.UTF8);
+                    // The point array is serialized to an XML property list string for the draw view
+                    // (the OpenStep format can be read but not written).
+                    string tthhr = new Foundation.NSString(NSPropertyListSerialization.DataFromPropertyList(tt as NSMutableArray, NSPropertyListFormat.Xml, out NSError arg), NSStringEncoding.UTF8);
                     Widgets.HalloDrawView.getInstance().updateLinesQueueWithCutStatus(tthhr);
 
                     Widgets.HalloDrawView.getInstance().ResetDefaultWidthAlpha();

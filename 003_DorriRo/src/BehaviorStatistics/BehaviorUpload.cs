@@ -73,15 +73,16 @@ namespace DorriRo.BehaviorStatistics
                 // book reuses a single archive path.
                 string zipFilePath = Path.Combine(fileIO.CreateDirectoryIfNotExists("BehaviorStatistics"), Path.GetFileName(PlatformOperation.bookFullPath) + ".gz.part");
                 string path = await gzipComporess.GzipFile(jsonPath, zipFilePath);
-                await PostJsonData(path);
+                await PostJsonData(path, true);
             }
 
         }
 
         /// <summary>
-        /// The file is read as a string and sent as application/json. Always returns true.
+        /// The file's bytes are sent as application/json, marked as gzip when the file is the
+        /// gzipped archive. Returns whether the server accepted them.
         /// </summary>
-        public async Task<bool> PostJsonData(string jsonContent)
+        public async Task<bool> PostJsonData(string jsonContent, bool gzipped = false)
         {
             // Create HttpClient
             HttpClient client = new HttpClient();
@@ -92,7 +93,11 @@ namespace DorriRo.BehaviorStatistics
             var requestUri = URIConfig.PostJsonUriSchema;
 
             // Get Content
-            var content = new StringContent(fileIO.GetFileString(jsonContent), Encoding.UTF8, "application/json");
+            var body = new MemoryStream();
+            using (Stream file = fileIO.OpenFile(jsonContent)) file.CopyTo(body);
+            var content = new ByteArrayContent(body.ToArray());
+            content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json") { CharSet = "utf-8" };
+            if (gzipped) content.Headers.ContentEncoding.Add("gzip");
 
             var response = await client.PostAsync(requestUri, content);
             // get back response.
@@ -110,7 +115,7 @@ namespace DorriRo.BehaviorStatistics
 
             string token = responseToken.Result;
             System.Diagnostics.Debug.WriteLine(token);
-            return true;
+            return response.IsSuccessStatusCode;
         }
 
 

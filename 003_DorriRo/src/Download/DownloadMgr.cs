@@ -155,7 +155,7 @@ namespace DorriRo.Download
                 return ;
             }
             string cebxFullPath = "", cvxFullPath = "", request, url;
-            await iDrmOp.ParseCFX(fileInfo.FileFullPath, out iDentifier, out cvxFullPath, out cebxFullPath, out cvxFullPath);
+            await iDrmOp.ParseCFX(fileInfo.FileFullPath, out iDentifier, out _, out cebxFullPath, out cvxFullPath);
             bool renewed = iDrmOp.RenewBook(cvxFullPath, out request, out url) && await Http.HttpHelper.PostResultJsonAsync(url, request);
             JSInvoke.JSHelper.ObjectToJSCallback(JSInvoke.JSDefines.strJSCallbackRenewBookFuncName, new { _bool = renewed });
         }
@@ -173,7 +173,7 @@ namespace DorriRo.Download
                 return;
             }
             string cebxFullPath = "", cvxFullPath = "", request, url;
-            await iDrmOp.ParseCFX(fileInfo.FileFullPath, out iDentifier, out cvxFullPath, out cebxFullPath, out cvxFullPath);
+            await iDrmOp.ParseCFX(fileInfo.FileFullPath, out iDentifier, out _, out cebxFullPath, out cvxFullPath);
             bool returned = iDrmOp.ReturnBook(cvxFullPath, out request, out url) && await Http.HttpHelper.PostResultJsonAsync(url, request);
             JSInvoke.JSHelper.ObjectToJSCallbackWithDefaultParameters(JSInvoke.JSDefines.strJSCallbackReturnBookFuncName, fileInfo.IDentifier, 0, returned);
         }

@@ -72,6 +72,10 @@ namespace DorriRo.Http
         public CompressedContent(HttpContent content)
         {
             originalContent = content;
+            // The request keeps the original content type and says that its body is gzipped.
+            foreach (var header in originalContent.Headers)
+                Headers.TryAddWithoutValidation(header.Key, header.Value);
+            Headers.ContentEncoding.Add("gzip");
         }
 
         //覆盖方法

@@ -149,7 +149,7 @@ namespace DorriRo.UploadBookProgress
             System.Diagnostics.Debug.WriteLine(token);
 
 
-            return true;
+            return response.IsSuccessStatusCode;
         }
 
 

@@ -97,8 +97,8 @@ namespace DorriRo.Database.Data
                              {
                                  Debug.WriteLine("@@@@@@@:" + a.Result.FilePath);
                                  // 创建新的历史文件
-                                 InsertFileHistoryInfoItem(new FileHistoryInfoItem { FileID = a.Result.FileID, LastReadingProgress = 0 });
-                             });
+                                 return InsertFileHistoryInfoItem(new FileHistoryInfoItem { FileID = a.Result.FileID, LastReadingProgress = 0 });
+                             }).Unwrap();
                              return result;
                          }
                          return result;
@@ -109,28 +109,28 @@ namespace DorriRo.Database.Data
         // 多条数据的插入
         public async Task<bool> InsertAllFileInfo(IEnumerable<FileInfo> items)
         {
-            // Items whose IDentifier already exists are skipped. The method returns true whatever
-            // happens to each item.
+            // Items whose IDentifier already exists are skipped. Each item is inserted with its
+            // history row before the next is looked up; a failed insert throws to the caller.
             foreach (var item in items)
             {
                 await SelectFileByIDentifier(item.IDentifier)
-                 .ContinueWith(t =>
+                 .ContinueWith(async t =>
                  {
                      if (t.Result == null)
                      {
-                         database.InsertAsync(item).ContinueWith(r =>
+                         await database.InsertAsync(item).ContinueWith(async r =>
                          {
                              if (r.Result == 1)
                              {
-                                 SelectFileByIDentifier(item.IDentifier).ContinueWith(a =>
+                                 await SelectFileByIDentifier(item.IDentifier).ContinueWith(a =>
                                  {
                                      // 创建新的历史文件
-                                     InsertFileHistoryInfoItem(new FileHistoryInfoItem { FileID = a.Result.FileID });
-                                 });
+                                     return InsertFileHistoryInfoItem(new FileHistoryInfoItem { FileID = a.Result.FileID });
+                                 }).Unwrap();
                              }
-                         });
+                         }).Unwrap();
                      }
-                 });
+                 }).Unwrap();
             }
             return true;
         }
