@@ -128,7 +128,7 @@ namespace PrivoVan.iOS
 		
 		// -(void)touchMovingVertical:(int)count withPoints:(NSMutableArray *)array;
 		[Export ("touchMovingVertical:withPoints:")]
-		void ToucHMovingVertical (nint count, NSMutableArray array);
+		void TouchMovingVertical (nint count, NSMutableArray array);
 		
 		// -(void)highlightPosition:(NSMutableDictionary*)pos;
 		[Export ("highlightPosition:")]

@@ -45,7 +45,7 @@ namespace PrivoVan.iOS
 		
 		// -(void)touchMovingVertical:(int)count withPoints:(NSMutableArray *)array;
 		[Export ("touchMovingVertical:withPoints:")]
-		void ToucHMovingVertical (nint count, NSMutableArray array);
+		void TouchMovingVertical (nint count, NSMutableArray array);
 		
 		// -(void)changedStrategy;
 		[Export ("changedStrategy")]
