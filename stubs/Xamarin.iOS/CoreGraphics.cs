@@ -23,7 +23,6 @@ namespace CoreGraphics
 		public CGRect(CGPoint location, CGSize size) : this(location.X, location.Y, size.Width, size.Height) { }
 		public CGSize Size { get => new CGSize(Width, Height); set { Width = value.Width; Height = value.Height; } }
 
-		public static explicit operator RectangleF(CGRect r) => new RectangleF((float)r.X, (float)r.Y, (float)r.Width, (float)r.Height);
 		public static implicit operator CGRect(RectangleF r) => new CGRect(r.X, r.Y, r.Width, r.Height);
 	}
 }

@@ -175,7 +175,7 @@ namespace DorriRo.iOS.BookViewer
             NSNumber process = ((NSDictionary)sender.Object)[CatalogNotificationMessage.ProcessingCatalogNotification] as NSNumber;
             this.NavigationItem.Prompt = LocaleManager.Instance["Reading_Catalog_Processing"] + process.ToString() + "%";
             //原逻辑50%时添加一次
-            if ((int)(process.FloatValue) == (int)50 && currentGenerateOutlineStatus != GenerateOutline.COMPLETE)
+            if ((int)(process.FloatValue) == 50 && currentGenerateOutlineStatus != GenerateOutline.COMPLETE)
             {
                 this.outlinesArray = this.catalogDelegate.GenerateOutline();
                 this.tableView.ReloadData();
@@ -190,9 +190,8 @@ namespace DorriRo.iOS.BookViewer
                 hud.AnimationType = MBProgressHUDAnimation.Zoom;
                 hud.Show(true);
 
-                var progress = 2500;
                 // Blocks the calling thread for 2.5 seconds before loading the outline again.
-                Thread.Sleep(progress);
+                Thread.Sleep(2500);
                 this.outlinesArray = catalogDelegate.GenerateOutline();
                 this.tableView.ReloadData();
                 this.ScrolltoRow();

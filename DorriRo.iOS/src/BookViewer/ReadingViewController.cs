@@ -88,11 +88,11 @@ namespace DorriRo.iOS.BookViewer
 
                 // BeforeOpenBook runs on a worker thread so the main thread stays responsive. Any
                 // non-zero return counts as failure.
-                int x = await Task.Run<int>(() => {
+                int openResult = await Task.Run<int>(() => {
                     return Scene.BeforeOpenBook();
                 });
                 MessagingCenter.Send<string>(bookPath, BookOpenMessages.EndOpenFile);
-                if (x != 0)
+                if (openResult != 0)
                 {
                     // Either button of the prompt closes the book. The message falls back to a
                     // fixed text when the scene gives no ErrorContent.
@@ -173,10 +173,10 @@ namespace DorriRo.iOS.BookViewer
                         {
                             var progress = Scene.GetReadingProgress();
                             //之前第一页会取出第0个元素位置，导致添加书签不对
-                            string var = progress.GetValue("page").ToString();
+                            string page = progress.GetValue("page").ToString();
                             // Page "-2" and "-1" are treated as no valid position, so no progress
                             // is saved and the outline is left alone.
-                            if (!(var == "-2" || var == "-1"))
+                            if (!(page == "-2" || page == "-1"))
                             {
                                 // Page "0" saves progress but clears the generated outline. Any
                                 // other page saves progress and then generates the outline.
@@ -216,9 +216,8 @@ namespace DorriRo.iOS.BookViewer
             {
                 // Every NSUserDefaults key containing "LinkFile" is removed on every close,
                 // whichever book was open.
-                string[] properities = NSUserDefaults.StandardUserDefaults.ToDictionary().Keys.Select((k) => k.ToString()).ToArray();
-                List<string> properious = new List<string>(properities);
-                properious.Where((w) =>
+                string[] keys = NSUserDefaults.StandardUserDefaults.ToDictionary().Keys.Select((k) => k.ToString()).ToArray();
+                keys.Where((w) =>
                 {
                     if (w.Contains("LinkFile")) return true;
                     else return false;
@@ -377,7 +376,7 @@ namespace DorriRo.iOS.BookViewer
             NSMutableDictionary progress = pos != null ? pos : Scene.GetReadingProgress();
 
             // Throws if "percent" is missing or is not an NSNumber.
-            int posPercent = (int)(progress.ObjectForKey((NSString)"percent") as NSNumber).Int32Value;
+            int posPercent = (progress.ObjectForKey((NSString)"percent") as NSNumber).Int32Value;
             double percent = posPercent / 100.0;
             this.SetCurrentInfoView();
         }
@@ -540,7 +539,7 @@ namespace DorriRo.iOS.BookViewer
         {
             var length = Scene.GetReadingProgress().GetInt("length");
             // value is the page number for the slider percent, to the nearest page. For length 200 at 0.5 it is 100.
-            var value = (int)Math.Round((double)length * (double)percent);
+            var value = (int)Math.Round(length * percent);
             UISlider slider = (UISlider)this.View.ViewWithTag(7907);
             slider.SetValue((float)percent, true);
             // The plain "value / length" label is used for 1 and for 5..length. Values 1–5 also
@@ -622,8 +621,7 @@ namespace DorriRo.iOS.BookViewer
             readingContentsViewController.catalogViewController.ScrolltoCurrentIndexRow(row);
 
             //progress通过监视器获得
-            float t_process = this.Scene.GetReadingProgress().GetFloat("percent");
-            readingContentsViewController.catalogViewController.process = t_process;
+            readingContentsViewController.catalogViewController.process = this.Scene.GetReadingProgress().GetFloat("percent");
 
             PresentViewController(readingContentsViewController, true, null);
             // This also unsubscribes this controller's messages while the contents view is shown.
@@ -650,10 +648,10 @@ namespace DorriRo.iOS.BookViewer
 
             UIAlertView alert = new UIAlertView(LocaleManager.Instance["Reading_BookMark"], LocaleManager.Instance["reading_bookmark_add_tip"], null, LocaleManager.Instance["Reading_OK"], LocaleManager.Instance["Reading_Cancel_Bookmark"]);
             alert.AlertViewStyle = UIAlertViewStyle.PlainTextInput;
-            ((UITextField)alert.GetTextField(0)).Text = Scene.IsBookMark;
-            ((UITextField)alert.GetTextField(0)).EditingDidBegin += new EventHandler(delegate
+            alert.GetTextField(0).Text = Scene.IsBookMark;
+            alert.GetTextField(0).EditingDidBegin += new EventHandler(delegate
             {
-                ((UITextField)alert.GetTextField(0)).SelectAll(this);
+                alert.GetTextField(0).SelectAll(this);
             });
             alert.Clicked += new EventHandler<UIButtonEventArgs>(delegate(object sender, UIButtonEventArgs e)
             {
@@ -753,14 +751,14 @@ namespace DorriRo.iOS.BookViewer
             // The top and bottom menu bars move off-screen without animation, and the menu is
             // marked hidden; the lock a shown menu holds is released.
             this.View.ViewWithTag(7900).Frame =
-                (RectangleF)new CGRect(
+                new CGRect(
                     this.View.ViewWithTag(7900).Frame.X,
                     -(this.View.ViewWithTag(7900).Frame.Height),
                     this.View.ViewWithTag(7900).Frame.Width,
                     this.View.ViewWithTag(7900).Frame.Height);
 
             this.View.ViewWithTag(7901).Frame =
-                (RectangleF)new CGRect(
+                new CGRect(
                     this.View.ViewWithTag(7901).Frame.X,
                     this.View.Frame.Height,
                     this.View.ViewWithTag(7901).Frame.Width,
@@ -824,14 +822,14 @@ namespace DorriRo.iOS.BookViewer
                 hand_write_view.View.Frame = new CGRect(new CGPoint(0, this.WindowHeight - 200), size);
 
                 this.View.ViewWithTag(7900).Frame =
-                    (RectangleF)new CGRect(
+                    new CGRect(
                         this.View.ViewWithTag(7900).Frame.X,
                         -(this.View.ViewWithTag(7900).Frame.Height),
                         this.View.ViewWithTag(7900).Frame.Width,
                         this.View.ViewWithTag(7900).Frame.Height);
 
                 this.View.ViewWithTag(7901).Frame =
-                    (RectangleF)new CGRect(
+                    new CGRect(
                         this.View.ViewWithTag(7901).Frame.X,
                         this.View.Frame.Height,
                         this.View.ViewWithTag(7901).Frame.Width,
@@ -863,14 +861,14 @@ namespace DorriRo.iOS.BookViewer
             hand_write_view.View.Frame = new CGRect(new CGPoint(0, this.WindowHeight - 200), size);
 
             this.View.ViewWithTag(7900).Frame =
-                (RectangleF)new CGRect(
+                new CGRect(
                     this.View.ViewWithTag(7900).Frame.X,
                     -(this.View.ViewWithTag(7900).Frame.Height),
                     this.View.ViewWithTag(7900).Frame.Width,
                     this.View.ViewWithTag(7900).Frame.Height);
 
             this.View.ViewWithTag(7901).Frame =
-                (RectangleF)new CGRect(
+                new CGRect(
                     this.View.ViewWithTag(7901).Frame.X,
                     this.View.Frame.Height,
                     this.View.ViewWithTag(7901).Frame.Width,
@@ -981,10 +979,10 @@ namespace DorriRo.iOS.BookViewer
         {
             UIAlertView alert = new UIAlertView(LocaleManager.Instance["Reading_BookMark"], LocaleManager.Instance["reading_bookmark_add_tip"], null, LocaleManager.Instance["Reading_OK"], LocaleManager.Instance["Reading_Cancel_Bookmark"]);
             alert.AlertViewStyle = UIAlertViewStyle.PlainTextInput;
-            ((UITextField)alert.GetTextField(0)).Text = oldTitle;
-            ((UITextField)alert.GetTextField(0)).EditingDidBegin += new EventHandler(delegate
+            alert.GetTextField(0).Text = oldTitle;
+            alert.GetTextField(0).EditingDidBegin += new EventHandler(delegate
             {
-                ((UITextField)alert.GetTextField(0)).SelectAll(this);
+                alert.GetTextField(0).SelectAll(this);
             });
             alert.Clicked += new EventHandler<UIButtonEventArgs>(delegate(object sender, UIButtonEventArgs e)
             {
@@ -1086,9 +1084,8 @@ namespace DorriRo.iOS.BookViewer
                 UserProfileManager.SetDegreeLight(degress);
             }
             [Export("saveAnnData:")]
-            public void SaveAnnData(NSMutableDictionary data)
+            public void SaveAnnData(NSMutableDictionary dict)
             {
-                NSMutableDictionary dict = data as NSMutableDictionary;
                 // Type 0 inserts a note, 2 saves a drawing, and any other value deletes the note.
                 nint type = dict.ObjectForKey(new NSString("Type")).ToString().ToInt32();
                 viewCon.DidAnnotated(type);
@@ -1106,8 +1103,7 @@ namespace DorriRo.iOS.BookViewer
                 }
                 noteItem.Content = content;
                 // The shown title is cut to the first Constants.NOTE_PLACE characters.
-                var range = noteItem.Title.Length > Constants.NOTE_PLACE ? noteItem.Title.Substring(0, Constants.NOTE_PLACE) : noteItem.Title;
-                noteItem.TitleShow = range;
+                noteItem.TitleShow = noteItem.Title.Length > Constants.NOTE_PLACE ? noteItem.Title.Substring(0, Constants.NOTE_PLACE) : noteItem.Title;
                 noteItem.BookPath = BookInfo.BookPathOrganized(viewCon.Scene.BookInfo.BookPath);
                 noteItem.RetailerID = BookInfo.RetailerID(viewCon.Scene.BookInfo.BookPath);
                 if (type == 0)
@@ -1121,12 +1117,12 @@ namespace DorriRo.iOS.BookViewer
                 }
                 else if (type == 2)
                 {
-                    var tt = dict.ObjectForKey(new NSString("mPoints"));
+                    var points = dict.ObjectForKey(new NSString("mPoints"));
 
                     // The point array is serialized to an XML property list string for the draw view
                     // (the OpenStep format can be read but not written).
-                    string tthhr = new Foundation.NSString(NSPropertyListSerialization.DataFromPropertyList(tt as NSMutableArray, NSPropertyListFormat.Xml, out NSError arg), NSStringEncoding.UTF8);
-                    Widgets.HalloDrawView.getInstance().updateLinesQueueWithCutStatus(tthhr);
+                    string pointsPlist = new Foundation.NSString(NSPropertyListSerialization.DataFromPropertyList(points as NSMutableArray, NSPropertyListFormat.Xml, out NSError error), NSStringEncoding.UTF8);
+                    Widgets.HalloDrawView.getInstance().updateLinesQueueWithCutStatus(pointsPlist);
 
                     Widgets.HalloDrawView.getInstance().ResetDefaultWidthAlpha();
 
@@ -1149,7 +1145,7 @@ namespace DorriRo.iOS.BookViewer
                 {
                     noteItem.DocUrl = "0";
                     UserNote.GetInstance().RemoveNote(noteItem);
-                    nint a = DatabaseHandler.DeleteNote(noteItem);
+                    DatabaseHandler.DeleteNote(noteItem);
                     // Reloads once on the main thread and once right away on the current thread.
                     Utils.InvokeOnMainThread(viewCon, () =>
                     {
