@@ -26,10 +26,10 @@ namespace DorriRo.iOS.FileIO
             string BookshelfDownloadDBPath = Path.Combine(documentFolder, PrivoVanConstants.BookCategoryFileName);
             // Only copies when the target is absent, so an existing database keeps its records.
             if (!File.Exists(BookshelfDownloadDBPath)) {
-                var app = (UIApplication)UIApplication.SharedApplication;
+                var app = UIApplication.SharedApplication;
                 string BundlePath = app.Delegate.GetType().Assembly.Location;
                 string AppPath = Path.GetDirectoryName(BundlePath);
-                string appDownloadBookshelfDB = Path.Combine(AppPath, "DownloadBS.db");
+                string appDownloadBookshelfDB = Path.Combine(AppPath, PrivoVanConstants.BookCategoryFileName);
                 // File.Copy does not create directories, so the Database folder is made first.
                 File.Copy (appDownloadBookshelfDB, BookshelfDownloadDBPath);
             }

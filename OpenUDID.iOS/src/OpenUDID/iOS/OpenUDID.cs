@@ -19,7 +19,7 @@ namespace OpenUDID.iOS
 		{
 			// The message goes to the OpenUDID class object rather than an instance because
 			// setOptOut: is a class method, so no instance is ever created.
-			Messaging.objc_msgSend ((nint) Class.GetHandle ("OpenUDID"), (nint) Selector.GetHandle ("setOptOut:"), optOutValue);
+			Messaging.objc_msgSend (Class.GetHandle ("OpenUDID"), Selector.GetHandle ("setOptOut:"), optOutValue);
 		}
 	}
 }
