@@ -60,10 +60,8 @@ namespace DorriRo.LocalBook
             // runs the first-open setup below.
             var fileInfo = await databaseOp.SelectFileInfoByIdentifier(identifier);
             int fileID = fileInfo.FileId;
-            bool flag = true;
-            flag = (fileID == -1 ? false : true);
 
-            if (!flag)      //first open book
+            if (fileID == -1)      //first open book
             {
                 // The stored path points at the copy in the app folder, built from the app path
                 // plus the book's last file name.
