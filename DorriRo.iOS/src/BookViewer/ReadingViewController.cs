@@ -669,7 +669,7 @@ namespace DorriRo.iOS.BookViewer
                     string title_BookMark = alert.GetTextField(0).Text;
                     NSMutableDictionary bookmarkInfo = Scene.BookMakeWithTitle(title_BookMark);
                     /* 书签通知更新中心，适应多个View 需要更新数据的问题 */
-                    MessagingCenter.Send("REFRESHBOOKMARK", "REFRESHBOOKMARK");
+                    MessagingCenter.Send(BookmarkNotificationMessage.RefreshBookmark, BookmarkNotificationMessage.RefreshBookmark);
                 }
             });
             // The bookmark icon is refreshed right away, before the user answers the alert.

@@ -101,7 +101,7 @@ namespace DorriRo.LocalBook
         public async void OpenBook(string iDentifier)
         {
             int fileID = await databaseOp.SelectFileIdByIdentifier(iDentifier);
-            var file = await databaseOp.SelectFileInfoByKeyword(fileID, "FileFullPath");
+            var file = await databaseOp.SelectFileInfoByKeyword(fileID, CommonConstant.CebxFullPathKey);
             // Reopens a book that is already stored by its saved full path; the single space fills
             // the second path, which is only written on a first open.
             OpenBook(file.KeyValue, " ");
