@@ -82,7 +82,7 @@ namespace DorriRo.BehaviorStatistics
         /// The file's bytes are sent as application/json, marked as gzip when the file is the
         /// gzipped archive. Returns whether the server accepted them.
         /// </summary>
-        public async Task<bool> PostJsonData(string jsonContent, bool gzipped = false)
+        public async Task<bool> PostJsonData(string jsonPath, bool gzipped = false)
         {
             // Create HttpClient
             HttpClient client = new HttpClient();
@@ -94,7 +94,7 @@ namespace DorriRo.BehaviorStatistics
 
             // Get Content
             var body = new MemoryStream();
-            using (Stream file = fileIO.OpenFile(jsonContent)) file.CopyTo(body);
+            using (Stream file = fileIO.OpenFile(jsonPath)) file.CopyTo(body);
             var content = new ByteArrayContent(body.ToArray());
             content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json") { CharSet = "utf-8" };
             if (gzipped) content.Headers.ContentEncoding.Add("gzip");

@@ -36,16 +36,14 @@ namespace DorriRo.Http
             return responseMessageAsString;
         }
 
-        public async static Task<bool> PutResultJsonAsync(string url, string jsonPath)
+        public async static Task<bool> PutResultJsonAsync(string url, string jsonContent)
         {
             var client = new System.Net.Http.HttpClient();
             // 请求头设置编码格式
             client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
             client.DefaultRequestHeaders.AcceptCharset.Add(new System.Net.Http.Headers.StringWithQualityHeaderValue("UTF-8"));
 
-            // Despite the parameter name, this string is sent as the JSON body itself, not read
-            // from a path.
-            var content = new StringContent(jsonPath, Encoding.UTF8, "application/json");
+            var content = new StringContent(jsonContent, Encoding.UTF8, "application/json");
 
             //压缩
             var result = await client.PutAsync(url, new CompressedContent(content));

@@ -113,9 +113,9 @@ namespace DorriRo.UploadBookProgress
         }
 
         /// <summary>
-        /// jsonContent is a file path, and the file's text is sent as the request body.
+        /// The text of the file at jsonPath is sent as the request body.
         /// </summary>
-        public async Task<bool> PostJsonData(string jsonContent)
+        public async Task<bool> PostJsonData(string jsonPath)
         {
             // Create HttpClient
             HttpClient client = new HttpClient();
@@ -126,7 +126,7 @@ namespace DorriRo.UploadBookProgress
             var requestUri = URIConfig.PostJsonUriSchema; 
 
             // Get Content
-            var content = new StringContent(DependencyService.Get<IFileIO>().GetFileString(jsonContent), Encoding.UTF8, "application/json"); 
+            var content = new StringContent(DependencyService.Get<IFileIO>().GetFileString(jsonPath), Encoding.UTF8, "application/json"); 
 
             var response = await client.PostAsync(requestUri, content);
             // get back response.
