@@ -53,7 +53,7 @@ namespace DorriRo.JSInvoke
         /// <summary>
         /// keyValue is the book's full path; the page gets the identifier stored with it.
         /// </summary>
-        public void BookReadingSpeedLoaded(string keyValue, int pageNumber, float readingProgress)
+        public void BookReadingProgressLoaded(string keyValue, int pageNumber, float readingProgress)
         {
             FileInfo file = Task.Run(() => DatabaseOperate.GetInstance.SelectFileByFilePath(keyValue)).Result;
             JSHelper.ObjectToJSCallbackWithDefaultParameters(JSDefines.strJSCallbackGetReadingProgressFuncName, file?.IDentifier,

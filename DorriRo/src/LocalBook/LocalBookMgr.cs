@@ -179,7 +179,7 @@ namespace DorriRo.LocalBook
             // The newest history row gives the page and progress sent to the reading view.
             FileHistoryInfoItem historyItem = await databaseOp.SelectFileHistoryInfoItemByFileID(fileInfo.FileId);
 
-            jsCallback.BookReadingSpeedLoaded(fileInfo.KeyValue, historyItem.PageNumber, historyItem.ReadingProgress);
+            jsCallback.BookReadingProgressLoaded(fileInfo.KeyValue, historyItem.PageNumber, historyItem.ReadingProgress);
         }
 
         /// <summary>
